@@ -1,0 +1,3 @@
+namespace FlowInspector3.Windows.Crypto
+{
+}

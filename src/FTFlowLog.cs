@@ -152,7 +152,7 @@ namespace FlowInspector3
                     Utilities.Wait(1);
 
                     DateTime dt1 = DateTime.Now;
-                    LogFile.LogInfo(msg: $"Flow Log Initialize: Elapsed: {dt1.Subtract(dt0).TotalMilliseconds} ms", false, false);
+                    LogFile.LogInfo($"Flow Log Initialize: Elapsed: {dt1.Subtract(dt0).TotalMilliseconds} ms", false, false);
                 }
             }
             catch (Exception ex)
@@ -321,7 +321,7 @@ namespace FlowInspector3
                         }
                     }
                     DateTime dt1 = DateTime.Now;
-                    LogFile.LogInfo(msg: $"Flow Log Raw Data: Elapsed: {dt1.Subtract(dt0).TotalMilliseconds} ms");
+                    LogFile.LogInfo($"Flow Log Raw Data: Elapsed: {dt1.Subtract(dt0).TotalMilliseconds} ms");
                 }
 
                 ReturnString.Append($"Valid: {Valid}\n");
@@ -354,7 +354,7 @@ namespace FlowInspector3
                     }
                 }
                 DateTime dt3 = DateTime.Now;
-                LogFile.LogInfo(msg: $"Flow Log Flow Values: Elapsed: {dt3.Subtract(dt2).TotalMilliseconds} ms");
+                LogFile.LogInfo($"Flow Log Flow Values: Elapsed: {dt3.Subtract(dt2).TotalMilliseconds} ms");
             }
             catch (Exception ex)
             {

@@ -212,11 +212,11 @@ namespace FlowInspector3
                 /// Validates the Total Unit Index
                 if (true != this.Valid
                 || this.FlowUnitsIndex < 0
-                || this.FlowUnitsIndex > Globals.m_VUnit.Length - 1
-                || this.FlowUnitsIndex > Globals.m_VDesc.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VUnit.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VDesc.Length - 1
                 || this.TimeUnitsIndex < 0
-                || this.TimeUnitsIndex > Globals.m_TUnit.Length - 1
-                || this.TimeUnitsIndex > Globals.m_TDesc.Length - 1)
+                || this.TimeUnitsIndex > PulseConverterObject.m_TUnit.Length - 1
+                || this.TimeUnitsIndex > PulseConverterObject.m_TDesc.Length - 1)
                   {
                     // Empty text and a zero factor are the agreed "no value" result; callers that
                     // multiply by the factor get zero instead of an exception.
@@ -237,18 +237,18 @@ namespace FlowInspector3
                 /// Validates the Total Unit Index
                 if (true != this.Valid
                 || this.FlowUnitsIndex < 0
-                || this.FlowUnitsIndex > Globals.m_VUnit.Length - 1
-                || this.FlowUnitsIndex > Globals.m_VDesc.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VUnit.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VDesc.Length - 1
                 || this.TimeUnitsIndex < 0
-                || this.TimeUnitsIndex > Globals.m_TUnit.Length - 1
-                || this.TimeUnitsIndex > Globals.m_TDesc.Length - 1)
+                || this.TimeUnitsIndex > PulseConverterObject.m_TUnit.Length - 1
+                || this.TimeUnitsIndex > PulseConverterObject.m_TDesc.Length - 1)
                 {
                     return "";
                 }
 
                 // Label combines the flow and time descriptions with a slash, for example a volume
                 // label and "min" give "volume/min".
-                return Globals.m_VDesc[this.FlowUnitsIndex] + "/" + Globals.m_TDesc[this.TimeUnitsIndex];
+                return PulseConverterObject.m_VDesc[this.FlowUnitsIndex] + "/" + PulseConverterObject.m_TDesc[this.TimeUnitsIndex];
             }
         }// End PulseToFlowDescriptionForIndexes()
 
@@ -262,16 +262,16 @@ namespace FlowInspector3
                 /// Validates the Total Unit Index
                 if (true != this.Valid
                 || this.FlowUnitsIndex < 0
-                || this.FlowUnitsIndex > Globals.m_VUnit.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VUnit.Length - 1
                 || this.FlowUnitsIndex > Globals.m_VDescForTextExport.Length - 1
                 || this.TimeUnitsIndex < 0
-                || this.TimeUnitsIndex > Globals.m_TUnit.Length - 1
-                || this.TimeUnitsIndex > Globals.m_TDesc.Length - 1)
+                || this.TimeUnitsIndex > PulseConverterObject.m_TUnit.Length - 1
+                || this.TimeUnitsIndex > PulseConverterObject.m_TDesc.Length - 1)
                 {
                     return "";
                 }
 
-                return Globals.m_VDescForTextExport[this.FlowUnitsIndex] + "/" + Globals.m_TDesc[this.TimeUnitsIndex];
+                return Globals.m_VDescForTextExport[this.FlowUnitsIndex] + "/" + PulseConverterObject.m_TDesc[this.TimeUnitsIndex];
             }
         }// End PulseToFlowDescriptionForIndexes()
 
@@ -285,18 +285,18 @@ namespace FlowInspector3
                 /// Validates the Total Unit Index
                 if (true != this.Valid
                 || this.FlowUnitsIndex < 0
-                || this.FlowUnitsIndex > Globals.m_VUnit.Length - 1
-                || this.FlowUnitsIndex > Globals.m_VDesc.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VUnit.Length - 1
+                || this.FlowUnitsIndex > PulseConverterObject.m_VDesc.Length - 1
                 || this.TimeUnitsIndex < 0
-                || this.TimeUnitsIndex > Globals.m_TUnit.Length - 1
-                || this.TimeUnitsIndex > Globals.m_TDesc.Length - 1)
+                || this.TimeUnitsIndex > PulseConverterObject.m_TUnit.Length - 1
+                || this.TimeUnitsIndex > PulseConverterObject.m_TDesc.Length - 1)
                 {
                     return 0;
                 }
 
                 // Rate factor is the flow factor times the time factor; for example 3.785 with 60
                 // gives 227.1.
-                return Globals.m_VUnit[this.FlowUnitsIndex] * Globals.m_TUnit[this.TimeUnitsIndex];
+                return PulseConverterObject.m_VUnit[this.FlowUnitsIndex] * PulseConverterObject.m_TUnit[this.TimeUnitsIndex];
             }
         }// End PulseToFlowFactorForIndexes()
 
@@ -316,7 +316,7 @@ namespace FlowInspector3
 
                 // m_VTotalDesc and m_VTotalUnit share one index and must stay in step;
                 // TotalIndexIsValid bounds the index by both.
-                return Globals.m_VTotalDesc[this.TotalUnitsIndex];
+                return PulseConverterObject.m_VTotalDesc[this.TotalUnitsIndex];
 
             }
         } // End TotalDescriptionForIndexForIndex
@@ -356,7 +356,7 @@ namespace FlowInspector3
                     return 0;
                 }
 
-                return Globals.m_VTotalUnit[this.TotalUnitsIndex];
+                return PulseConverterObject.m_VTotalUnit[this.TotalUnitsIndex];
             }
         }// End this.TotalFactorForIndex
 
@@ -394,7 +394,7 @@ namespace FlowInspector3
                     return "";
                 }
 
-                return Globals.m_VDesc[this.FlowUnitsIndex];
+                return PulseConverterObject.m_VDesc[this.FlowUnitsIndex];
 
             }
         } // End FlowDescriptionForIndexForIndex
@@ -434,7 +434,7 @@ namespace FlowInspector3
                     return 0;
                 }
 
-                return Globals.m_VUnit[this.FlowUnitsIndex];
+                return PulseConverterObject.m_VUnit[this.FlowUnitsIndex];
             }
         }// End this.FlowFactorForIndex
 
@@ -470,7 +470,7 @@ namespace FlowInspector3
                 return "";
                 }
 
-                return Globals.m_TDesc[this.TimeUnitsIndex];
+                return PulseConverterObject.m_TDesc[this.TimeUnitsIndex];
 
             }
         }// End TimeDescriptionForIndex
@@ -489,7 +489,7 @@ namespace FlowInspector3
                     return 0;
                 }
 
-                return Globals.m_TUnit[this.TimeUnitsIndex];
+                return PulseConverterObject.m_TUnit[this.TimeUnitsIndex];
             }
         }// End this.TimeFactorForIndex
 
@@ -521,8 +521,8 @@ namespace FlowInspector3
             {
                 /// Validates the Total Unit Index
                 if (this.TotalUnitsIndex < 0
-                    || this.TotalUnitsIndex > Globals.m_VTotalDesc.Length - 1
-                    || this.TotalUnitsIndex > Globals.m_VTotalUnit.Length - 1) 
+                    || this.TotalUnitsIndex > PulseConverterObject.m_VTotalDesc.Length - 1
+                    || this.TotalUnitsIndex > PulseConverterObject.m_VTotalUnit.Length - 1) 
                 {
                     return false;
                 }
@@ -540,8 +540,8 @@ namespace FlowInspector3
             {
                 /// Validates the Flow Unit Index
                 if (this.FlowUnitsIndex < 0
-                    || this.FlowUnitsIndex > Globals.m_VDesc.Length - 1
-                    || this.FlowUnitsIndex > Globals.m_VUnit.Length - 1) 
+                    || this.FlowUnitsIndex > PulseConverterObject.m_VDesc.Length - 1
+                    || this.FlowUnitsIndex > PulseConverterObject.m_VUnit.Length - 1) 
                 {
                     return false;
                 }
@@ -560,8 +560,8 @@ namespace FlowInspector3
             {
                 // Validates the Time Unit Index
                 if (this.TimeUnitsIndex < 0
-                    || this.TimeUnitsIndex > Globals.m_TDesc.Length - 1
-                    || this.TimeUnitsIndex > Globals.m_TUnit.Length - 1) 
+                    || this.TimeUnitsIndex > PulseConverterObject.m_TDesc.Length - 1
+                    || this.TimeUnitsIndex > PulseConverterObject.m_TUnit.Length - 1) 
                 {
                     return false;
                 }

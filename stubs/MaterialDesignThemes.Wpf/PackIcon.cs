@@ -23,6 +23,17 @@ namespace MaterialDesignThemes.Wpf
     /// <summary>The kinds MainWindow.xaml uses.</summary>
     public enum PackIconKind
     {
+        CalendarRange,
+        CalendarToday,
         Close,
+        Cog,
+        Filter,
+        Flag,
+        FolderOpen,
+        History,
+        InformationOutline,
+        Printer,
+        Restore,
+        Ruler,
     }
 }

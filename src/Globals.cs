@@ -34,11 +34,6 @@ namespace FlowInspector3
 
         public static byte[] ByteArraySupportedDataBlockVersions = new byte[] { 0x01 };
 
-        // Units selected in the settings; flow 0, time 1 and total 0 are the defaults.
-        public static int Settings_FlowUnitsIndex = 0;
-        public static int Settings_TimeUnitsIndex = 1;
-        public static int Settings_TotalUnitsIndex = 0;
-
         /// <summary>
         /// The descriptions of PulseConverterObject.m_VDesc and m_VTotalDesc, index for index, in
         /// plain ASCII for text files.

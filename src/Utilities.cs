@@ -115,6 +115,22 @@ namespace FlowInspector3
             return new byte[] { (byte)(Value >> 8), (byte)Value };
         }
 
+        /// <summary>
+        /// The Modbus CRC-16 (polynomial 0xA001 reflected, start 0xFFFF) of the bytes, as the value
+        /// its two bytes give read with ByteArrayToUShort: Modbus sends the low byte first.
+        /// </summary>
+        public static ushort ByteArrayModbusCRCAsUShort(byte[] Source)
+        {
+            ushort crc = 0xFFFF;
+            foreach (byte b in Source)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                    crc = (ushort)((crc & 1) != 0 ? (crc >> 1) ^ 0xA001 : crc >> 1);
+            }
+            return (ushort)((crc << 8) | (crc >> 8));
+        }
+
         public static float ByteArrayToFloat(byte[] Source, int Offset)
         {
             return BitConverter.ToSingle(BitConverter.GetBytes(ByteArrayToUInt(Source, Offset)), 0);

@@ -155,6 +155,7 @@ namespace FlowInspector3
                     LogFile.LogError(ThisFuncName, "Setting skipped: " + line, ex);
                 }
             }
+            UnitsObject_Current.RefreshFromGlobals();
         }
 
         /// <summary>

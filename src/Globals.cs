@@ -41,6 +41,80 @@ namespace FlowInspector3
         public static string[] m_VDescForTextExport = new string[] { "G", "L", "ft3", "m3", "ML", "MG", "B", "IG", "MIG" };
         public static string[] m_VTotalDescForTextExport = new string[] { "G", "Gk", "MG", "L", "kL", "ML", "B", "m3", "m3k", "M ft3", "IG", "IGk", "MIG", "AI", "AF" };
 
+        #region Data Objects
+        // Read from the attached data logger.
+        public static FTMeterSettingsRead FTMeterSettingsObject_ReadFromDevice;
+        public static AGMeterSettingsRead AGMeterSettingsObject_ReadFromDevice;
+        public static FTFirmwareVersionRead FTFirmwareVersionObject_ReadFromDevice;
+        public static FTRTCStatus FTRTCStatusObject_ReadFromDevice;
+        public static FTRTCInterval FTRTCIntervalObject_ReadFromDevice;
+        public static FTFlowLog FTFlowLogObject_ReadFromDevice;
+        public static AGFlowLog AGFlowLogObject_ReadFromDevice;
+        public static FTEventLog FTEventLogObject_ReadFromDevice;
+
+        // Read from the open data file.
+        public static FTMeterSettingsRead FTMeterSettings_ReadFromFile;
+        public static AGMeterSettingsRead AGMeterSettings_ReadFromFile;
+        public static FTFirmwareVersionRead FirmwareVersionObject_ReadFromFile;
+        public static FTRTCStatus FTRTCStatus_ReadFromFile;
+        public static FTRTCInterval FTRTCIntervalObject_ReadFromFile;
+        public static FTFlowLog FTFlowLogObject_ReadFromFile;
+        public static AGFlowLog AGFlowLogObject_ReadFromFile;
+        public static FTEventLog FTEventLogObject_ReadFromFile;
+
+        // Built by the setup window, to be written to the data logger.
+        public static FTMeterSettingsWrite FTMeterSettingsObject_ToSend;
+        public static FTMeterSettingsWrite AGMeterSettingsObject_ToSend;
+
+        /// <summary>The device type of the open data file.</summary>
+        public static DeviceTypes MainDeviceTypeActive = DeviceTypes.UNKNOWN;
+
+        /// <summary>The units of the settings; LoadAllSettings refreshes it from them.</summary>
+        public static UnitsObject UnitsObject_Current = new UnitsObject(0x01, 0, 1, 0);
+
+        /// <summary>The averaging filter chosen in the filter window, and whether the chart shows it.</summary>
+        public static int FilterValue_Current = 0;
+        public static bool FilterValue_IsApplied = false;
+        #endregion
+
+        #region Command Line
+        /// <summary>A data file named on the command line, opened once the main window runs.</summary>
+        public static string ArgumentFile = "";
+
+        /// <summary>The program's exit code after an end-of-line process; 0 when it passed.</summary>
+        public static int StartedWithArgumentsReturnValue = 0;
+
+        // The end-of-line process's arguments, as validated at the start.
+        public static bool ValidArgumentEOL_DoProcess = false;
+        public static string ValidArgumentEOLType = "";
+        public static bool ValidArgumentEOL_TypeIsValid = false;
+        public static string ValidArgumentEOLCOMPort = "";
+        public static bool ValidArgumentEOL_COMPortIsValid = false;
+        public static int ValidArgumentEOL_COMPortsInSystemCount = 0;
+        public static string ValidArgumentEOL_COMPortsInSystemList = "";
+        public static string ValidArgumentEOLFirmwareVersionArgument = "";
+        public static bool ValidArgumentEOL_FirmwareVersionArgumentIsKnown = false;
+        public static string ValidArgumentEOLResultsPath = "";
+
+        // What the end-of-line process found and did.
+        public static bool ValidArgumentEOL_TypeIsFoundOnCOMPort = false;
+        public static string ValidArgumentEOL_FirmwareVersionDevice = "";
+        public static bool ValidArgumentEOL_FirmwareVersionDeviceIsKnown = false;
+        public static bool ValidArgumentEOL_FirmwareVersionArgumentMatchesDevice = false;
+        public static string ValidArgumentEOL_InitialMeterID = "";
+        public static string ValidArgumentEOL_InitialMeterNumber = "";
+        public static string ValidArgumentEOL_InitialMeterFirmwareID = "";
+        public static bool ValidArgumentEOL_InitialMeterFirmwareIDIsValid = false;
+        public static bool ValidArgumentEOL_InitialMeterDataSaved = false;
+        public static int ValidArgumentEOL_SetCycleTimeSeconds = 0;
+        public static int ValidArgumentEOL_FlowRateCyclesExpected = 0;
+        public static int ValidArgumentEOL_FlowRateCyclesFound = 0;
+        public static bool ValidArgumentEOL_FlowRateCyclesFoundValid = false;
+        public static DateTime ValidArgumentEOL_SettingsSentDateTime = DateTime.MinValue;
+        public static DateTime ValidArgumentEOL_DataRequestedDateTime = DateTime.MinValue;
+        public static string ValidArgumentEOL_RTCBatteryStatus = "";
+        #endregion
+
         #region Status Line
         private static string _StatusAtomicText = "";
         private static string _StatusAppendText = "";

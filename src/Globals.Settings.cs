@@ -51,6 +51,8 @@ namespace FlowInspector3
         public static int Settings_Comms_Max_Settings_Errors_Max = 10;
         public static int Settings_Comms_Max_Settings_Errors = 3;
         public static bool Settings_AutomaticUpdate = true;
+        /// <summary>Where the update check asks for the latest version (see stubs/UpdateServer).</summary>
+        public static string Settings_UpdateCheckAddress = "http://localhost:8080/update.txt";
 
         // KEPT BETWEEN RUNS
         public static bool ExpertMode = false;
@@ -77,7 +79,7 @@ namespace FlowInspector3
             nameof(Settings_DayReportExportIncludesMinAvg), nameof(Settings_ExportDatesAsLocal),
             nameof(Settings_COMDetectionDisplayPorts), nameof(Settings_SerialCommandTransmitDelaySecondsAfterCommand),
             nameof(Settings_AttentionWakeupDelay), nameof(Settings_Comms_Max_Settings_Errors),
-            nameof(Settings_AutomaticUpdate), nameof(ExpertMode), nameof(LastUpdateCheck),
+            nameof(Settings_AutomaticUpdate), nameof(Settings_UpdateCheckAddress), nameof(ExpertMode), nameof(LastUpdateCheck),
         };
         private const string WindowPlacementPrefix = "WindowPlacement.";
 

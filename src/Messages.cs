@@ -979,7 +979,7 @@ namespace FlowInspector3 {
 		/// General helper used when a caller has its own message text. It uses the shared title,
 		/// logs the message and the choice, and returns Cancel if the dialog fails.
 		/// </summary>
-		public static MessageBoxResult ShowAndLogMessage(string message, MessageBoxButton btns, MessageBoxImage img){
+		public static MessageBoxResult ShowAndLogMessage(string message, MessageBoxButton btns = MessageBoxButton.OK, MessageBoxImage img = MessageBoxImage.Information){
 			string ModuleMethodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
 			MessageBoxResult result = MessageBoxResult.Cancel;
 			string caption = Globals.MessageBoxTitle;

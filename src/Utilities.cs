@@ -317,9 +317,10 @@ namespace FlowInspector3
         #region Data Logger Cycles and Commands
         /// <summary>
         /// Seconds of the standard cycles, by the index of their button in the setup window; index
-        /// 12 is the custom cycle.
+        /// 12 is the custom cycle. AG V2 loggers have buttons for six cycles of their own.
         /// </summary>
         private static readonly uint[] StandardCycleSeconds = new uint[] { 15, 30, 60, 120, 300, 600, 900, 1800, 3600, 7200, 14400, 28800 };
+        private static readonly uint[] AGV2CycleSeconds = new uint[] { 15, 60, 120, 240, 480, 960 };
         private const int CustomCycleIndex = 12;
 
         /// <summary>
@@ -328,20 +329,21 @@ namespace FlowInspector3
         /// </summary>
         public static int CycleSecondsTo_New_Index(bool IsCustom, ushort Cycles)
         {
-            return IsCustom ? CustomCycleIndex : StandardCycleIndexOrCustom(Cycles);
+            return IsCustom ? CustomCycleIndex : CycleIndexOrCustom(StandardCycleSeconds, Cycles);
         }
 
         /// <summary>
-        /// AG V2 loggers keep seconds: a length that no button offers is custom.
+        /// AG V2 loggers keep seconds, and the setup window offers them their own six cycles: a
+        /// length that no button offers is custom.
         /// </summary>
         public static int CycleSecondsTo_Old_Index(bool IsCustom, ushort Cycles)
         {
-            return StandardCycleIndexOrCustom(IsCustom ? Cycles * 15u : Cycles);
+            return CycleIndexOrCustom(AGV2CycleSeconds, IsCustom ? Cycles * 15u : Cycles);
         }
 
-        private static int StandardCycleIndexOrCustom(uint Seconds)
+        private static int CycleIndexOrCustom(uint[] CycleSeconds, uint Seconds)
         {
-            int index = Array.IndexOf(StandardCycleSeconds, Seconds);
+            int index = Array.IndexOf(CycleSeconds, Seconds);
             return index < 0 ? CustomCycleIndex : index;
         }
 

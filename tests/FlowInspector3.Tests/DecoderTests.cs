@@ -202,8 +202,8 @@ namespace FlowInspector3.Tests
         }
 
         [Theory]
-        [InlineData(0x00, 0x3C, 60, 2, 2, false, 0)]
-        [InlineData(0x80, 0x04, 60, 12, 2, true, 4)]     // custom: 4 units of 15 s
+        [InlineData(0x00, 0x3C, 60, 2, 1, false, 0)]      // 1 minute: the third FT button, the second AG V2 one
+        [InlineData(0x80, 0x04, 60, 12, 1, true, 4)]     // custom: 4 units of 15 s
         [InlineData(0x80, 0x01, 15, 0, 0, false, 0)]     // the hidden cycle
         [InlineData(0x00, 0x5A, 90, 12, 12, false, 90)]  // no button has 90 s
         public void FTCycleDecodesCycleAndStorageDurations(byte high, byte low, int seconds, int newIndex, int oldIndex, bool isCustom, int customCount)

@@ -21,7 +21,8 @@ namespace FlowInspector3
         public COMPortNotificationWindow()
         {
             InitializeComponent();
-            TimerClose.Tick += (sender, e) => { TimerClose.Stop(); Close(); };
+            TimerClose.Tick += (sender, e) => Close();
+            Closed += (sender, e) => TimerClose.Stop();
             TimerClose.Start();
         }
     }

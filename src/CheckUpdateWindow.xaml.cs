@@ -74,7 +74,8 @@ namespace FlowInspector3
         private void ShowResultOrClose(string Result)
         {
             TextBlock_Status.Text = Result;
-            if (Automatic)
+            // The operator may have closed the window while the answer was awaited.
+            if (Automatic && IsVisible)
             {
                 Close();
             }

@@ -811,8 +811,8 @@ namespace FlowInspector3
             try
             {
                 Globals.StatusAtomicText = "Showing " + (EncryptTrue_DecryptFalse ? "Encrypt" : "Decrypt") + " ..";
-                LogFile.LogInfo(ThisFuncName, string.Format("Operator has requested CryptoWindow.{0}(), showing... ", EncryptTrue_DecryptFalse ? CryptoViewModes.Encrypt : CryptoViewModes.Decrypt), false, false);
-                EncryptDecryptWindow dlg = new EncryptDecryptWindow(EncryptTrue_DecryptFalse ? CryptoViewModes.Encrypt : CryptoViewModes.Decrypt);
+                LogFile.LogInfo(ThisFuncName, string.Format("Operator has requested CryptoWindow.{0}(), showing... ", EncryptTrue_DecryptFalse ? CryptoViewModes.ENCRYPT : CryptoViewModes.DECRYPT), false, false);
+                EncryptDecryptWindow dlg = new EncryptDecryptWindow(EncryptTrue_DecryptFalse ? CryptoViewModes.ENCRYPT : CryptoViewModes.DECRYPT);
                 dlg.ShowDialog();
                 Activate();
                 Globals.StatusAtomicText = "";

@@ -1294,12 +1294,12 @@ namespace FlowInspector3
                                 if (Globals.AGMeterSettingsObject_ReadFromDevice.WrapCount == 0)
                                 {
                                     Globals.AGFlowLogObject_ReadFromDevice.SetStartDateTime(Globals.AGMeterSettingsObject_ReadFromDevice.StartDateLocal,
-                                        (int)Globals.AGMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, Globals.AGMeterSettingsObject_ReadFromDevice.KFactor);
+                                        (int)Globals.AGMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, (double)Globals.AGMeterSettingsObject_ReadFromDevice.KFactor);
                                 }
                                 else
                                 {
                                     Globals.AGFlowLogObject_ReadFromDevice.SetStartWrappedDateTime(Globals.AGMeterSettingsObject_ReadFromDevice.StartDateLocal,
-                                        (int)Globals.AGMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, Globals.AGMeterSettingsObject_ReadFromDevice.KFactor, 
+                                        (int)Globals.AGMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, (double)Globals.AGMeterSettingsObject_ReadFromDevice.KFactor, 
                                         Globals.AGMeterSettingsObject_ReadFromDevice.WrapCount, Globals.AGMeterSettingsObject_ReadFromDevice.FlowLogIndex);
                                 }
                             }
@@ -1358,7 +1358,7 @@ namespace FlowInspector3
                             else
                             {
                                 Globals.FTFlowLogObject_ReadFromDevice.SetStartDateTime(Globals.FTMeterSettingsObject_ReadFromDevice.StartDateUTC,
-                                    (int)Globals.FTMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, Globals.FTMeterSettingsObject_ReadFromDevice.KFactor);
+                                    (int)Globals.FTMeterSettingsObject_ReadFromDevice.CycleObject.CycleDurationSeconds, (double)Globals.FTMeterSettingsObject_ReadFromDevice.KFactor);
                             }
                             LogFile.LogInfo(Globals.FTFlowLogObject_ReadFromDevice.ToString());
 

@@ -1,4 +1,3 @@
-using FlowInspector3_UtilitiesProject.Miscellaneous;
 using System;
 using System.Linq;
 using System.Text;

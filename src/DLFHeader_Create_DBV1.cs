@@ -1,4 +1,3 @@
-using FlowInspector_UtilitiesProject.Configuration_Settings;
 using System;
 
 namespace FlowInspector3

@@ -14,7 +14,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
-using static FlowInspector3.DataExport;
 using static FlowInspector3.Utilities;
 
 namespace FlowInspector3

@@ -5,6 +5,8 @@ namespace FlowInspector3
 {
     public partial class RecentFiles
     {
+        public const int MAX_RECENT_FILES = 10;
+
         private List<String> _recentFiles;
         private List<MeterFileInformation> _recentFileInfos;
 
@@ -60,12 +62,12 @@ namespace FlowInspector3
                     _recentFileInfos.RemoveAt(currentIndex);
                 Done = (currentIndex <= 0);
             }
-            // Trimming starts only once the list is more than 10 entries past the limit. If
-            // MAX_RECENT_FILES were 10 and the count 21, RemoveRange(9, 11) would leave 10
+            // Trimming starts only once the list is more than 10 entries past the limit. With
+            // MAX_RECENT_FILES 10 and the count 21, RemoveRange(10, 11) leaves the 10 newest
             // entries.
             if (_recentFileInfos.Count > RecentFiles.MAX_RECENT_FILES + 10)
             {
-                _recentFileInfos.RemoveRange(RecentFiles.MAX_RECENT_FILES - 1, (_recentFileInfos.Count - RecentFiles.MAX_RECENT_FILES));
+                _recentFileInfos.RemoveRange(RecentFiles.MAX_RECENT_FILES, (_recentFileInfos.Count - RecentFiles.MAX_RECENT_FILES));
             }
 
             // Keeps the plain path list in step with the info list.
@@ -94,7 +96,7 @@ namespace FlowInspector3
                 }
                 if (_recentFiles.Count > RecentFiles.MAX_RECENT_FILES + 10)
                 {
-                    _recentFiles.RemoveRange(RecentFiles.MAX_RECENT_FILES - 1, (_recentFiles.Count - RecentFiles.MAX_RECENT_FILES));
+                    _recentFiles.RemoveRange(RecentFiles.MAX_RECENT_FILES, (_recentFiles.Count - RecentFiles.MAX_RECENT_FILES));
                 }
             }
             catch (Exception ex)

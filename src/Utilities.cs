@@ -404,9 +404,10 @@ namespace FlowInspector3
         }
 
         /// <summary>
-        /// Traces the entry to a function.
+        /// Traces the entry to a function. LogToFileOnly is LogFile's flag of that name: the trace
+        /// goes only to the Trace listeners either way.
         /// </summary>
-        public static void OutputFunction(string FunctionName)
+        public static void OutputFunction(string FunctionName, bool LogToFileOnly = false)
         {
             Trace.WriteLine("FunctionEntry: " + FunctionName);
         }

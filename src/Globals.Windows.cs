@@ -26,13 +26,6 @@ namespace FlowInspector3
         public static int FTRTCInterval_ToSend = 24;
         #endregion
 
-        #region Also used by Device
-        /// <summary>The COM port each logger type was last found on.</summary>
-        public static string LastCOMPort_FT_Data = "";
-        public static string LastCOMPort_AG_V3_Data = "";
-        public static string LastCOMPort_AG_V2_Data = "";
-        #endregion
-
         #region Also used by MainWindow
         /// <summary>The open data file's name: set by MainWindow when a file opens, shown by the information window.</summary>
         public static string MainWindowTitleWithLoadedFileNameOnly = "";

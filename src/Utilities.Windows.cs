@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -245,53 +244,5 @@ namespace FlowInspector3
             return Full(Latest) > Full(Current);
         }
         #endregion
-
-        #region Also used by Files
-        /// <summary>
-        /// The factor from a flow value's normalized gallons a minute to the chosen rate units.
-        /// </summary>
-        public static double GetNormalizedFlowToFlowRatePerCycleMultiplierFor_FTData_NoKFactorNoCycleDurationSeconds()
-        {
-            return Globals.UnitsObject_Current.PulseToFlowFactorForIndexes;
-        }
-
-        public static double GetNormalizedFlowToFlowRatePerCycleMultiplierFor_AGData_NoKFactorNoCycleDurationSeconds()
-        {
-            return Globals.UnitsObject_Current.PulseToFlowFactorForIndexes;
-        }
-
-        public static string FormatDateTimeAsShortDateForExport(DateTime Value)
-        {
-            return Value.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-        }
-        #endregion
-
-        #region Also used by Core
-        /// <summary>
-        /// Traces the entry to a function, or its exit.
-        /// </summary>
-        public static void OutputFunction(string FunctionName, bool FunctionExit)
-        {
-            Trace.WriteLine((FunctionExit ? "FunctionExit: " : "FunctionEntry: ") + FunctionName);
-        }
-        #endregion
     }
-
-    #region Also used by Device
-    /// <summary>
-    /// The system's COM ports, until the serial communication's SerialPorts (issue 5) is on main.
-    /// </summary>
-    public static class SerialPorts
-    {
-        public class SerialPortInfo
-        {
-            public string Name { get; set; }
-        }
-
-        public static List<SerialPortInfo> GetSerialPortsInfo()
-        {
-            return System.IO.Ports.SerialPort.GetPortNames().Select(p => new SerialPortInfo { Name = p }).ToList();
-        }
-    }
-    #endregion
 }

@@ -3,9 +3,6 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// The settings and units are program-wide values that several tests set: run one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace FlowInspector3.Tests
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using FlowInspector3.ModifiedExtendedWPFToolkit;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -99,7 +98,7 @@ namespace FlowInspector3
                      Utilities.CopyFile(fi.FullName, Globals.UserDocumentsFlowInspector_NoWrapFullData_Folder + fi.Name, true);
                   }
                   // Any status other than Ok is treated as not valid, including unknown states.
-                  if (Globals.FTRTCStatus_ReadFromFile.RTCBatteryStatus != Status.Ok)
+                  if (Globals.FTRTCStatus_ReadFromFile.RTCBatteryStatus != FTRTCBatteryStatus.RTC_BATTERY_OK)
                   {
                      LogFile.LogInfo(string.Format(" ... Globals.FTRTCStatus_ReadFromFile.RTCBatteryStatus:  {0}.", Globals.FTRTCStatus_ReadFromFile.RTCBatteryStatus), false, false);
                      Utilities.CopyFile(fi.FullName, Globals.UserDocumentsFlowInspector_RTCBatteryStatusNotValid_Folder + fi.Name, true);
@@ -135,6 +134,21 @@ namespace FlowInspector3
          {
             int maxCount = 100;
             LogFile.LogWarning(string.Format("{0}: Testing {1} MessageBoxes.", methodName, maxCount), false, false);
+            // Each message the program can show, once, with its parameters' names for its text
+            // and empty or default values for the rest.
+            foreach (MethodInfo message in typeof(Messages).GetMethods(BindingFlags.Public | BindingFlags.Static).Take(maxCount))
+            {
+               try
+               {
+                  message.Invoke(null, message.GetParameters().Select(p => p.ParameterType == typeof(string) ? p.Name
+                     : p.ParameterType.IsArray ? Array.CreateInstance(p.ParameterType.GetElementType(), 0)
+                     : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
+               }
+               catch (TargetInvocationException ex)
+               {
+                  LogFile.LogError(methodName, message.Name, ex.InnerException, false, false);
+               }
+            }
          }
          catch (Exception ex)
          {
@@ -143,6 +157,37 @@ namespace FlowInspector3
          }
          finally
          {
+            SetNextStateIfViewModeValid(methodName);
+            UiServices.ClearBusyState();
+         }
+      }
+
+      /// <summary>
+      /// Reads the FT logger's clock and settings again and again, with a longer pause before the
+      /// settings each time and without the retry prompts, and logs how many reads passed.
+      /// </summary>
+      public void TestAllFTDataCommands()
+      {
+         var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
+         Utilities.OutputFunction(methodName);
+         try
+         {
+            Globals.TestingAllCommands = true;
+            Test3101ResetCounters();
+            foreach (int delay in new int[] { 0, 100, 250, 500, 1000, 2000 })
+            {
+               Test3101GetMeterSettings(DeviceTypes.FT_DATA, delay);
+            }
+            Globals.StatusAtomicText = string.Format("Tested FT Data Commands: {0} Passed, {1} Failed", Test3101PassCount, Test3101FailCount);
+            LogFile.LogWarning(string.Format("{0}: {1} Tests, {2} Passed, {3} Failed.", methodName, Test3101TotalCount, Test3101PassCount, Test3101FailCount), false, false);
+         }
+         catch (Exception ex)
+         {
+            LogFile.LogError(methodName, ex, false, false);
+         }
+         finally
+         {
+            Globals.TestingAllCommands = false;
             SetNextStateIfViewModeValid(methodName);
             UiServices.ClearBusyState();
          }
@@ -293,8 +338,19 @@ namespace FlowInspector3
       #endregion WINDOW TRIGGERS
 
       #region CONTROL TRIGGERS
+      /// <summary>
+      /// A double-click with Ctrl held on the status bar's UTC time switches expert mode on or
+      /// off (kept in the settings file): the expert Data Logger items and settings.
+      /// </summary>
       private void TextBlockStatusDateTimeUTC_MouseDown(object sender, MouseButtonEventArgs e)
       {
+         if (e.ClickCount == 2 && Keyboard.Modifiers == ModifierKeys.Control)
+         {
+            Globals.ExpertMode = !Globals.ExpertMode;
+            Globals.ExpertMode_Changed = true;
+            LogFile.LogWarning(string.Format("Expert Mode: {0}", Globals.ExpertMode), false, false);
+            UpdateExpertModeControls();
+         }
       }
 
       #endregion CONTROL TRIGGERS

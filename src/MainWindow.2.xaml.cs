@@ -214,7 +214,7 @@ namespace FlowInspector3
                         else
                         {
                             var SomeLines = new string[Array.Length];
-                            StringArrayCopy(Array);
+                            StringArrayCopy(Array, 0);
                         }
                     }
                 }
@@ -275,6 +275,8 @@ namespace FlowInspector3
         public void DisableAllTimers()
         {
             OutputFunction(System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            tmrMainLoop?.Stop();
+            tmrStatus?.Stop();
         }
 
         private void ExpediteAllLogs()

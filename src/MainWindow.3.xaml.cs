@@ -383,7 +383,7 @@ namespace FlowInspector3
                                 // success, exit
                                 bRetVal = true;
                             }
-                            else if (Display == FTSetupToDisplay.AGFT_METER)
+                            else if (Display == FTSetupToDisplay.SETUP_DATALOGGING)
                             {
                                 Globals.StatusAtomicText = "Displaying RTC Meter Settings Window ..";
 
@@ -882,7 +882,7 @@ namespace FlowInspector3
                             {
                                 if (DeviceTypeToTest == DeviceTypes.AG_V2_DATA)
                                 {
-                                    if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_LOGS)
+                                    if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_DATA)
                                     {
                                         // For downloads an AG_V2_DATA meter needs valid settings
                                         // and IDType2 "IM". A meter with another type shows an
@@ -984,7 +984,7 @@ namespace FlowInspector3
                     // download and setup are reported as not implemented.
                     if (DeviceFound == DeviceTypes.AG_NEW_DATA)
                     {
-                        if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_LOGS)
+                        if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_DATA)
                         {
                             bDoAGNewDownloadData = true;
                         }
@@ -1001,7 +1001,7 @@ namespace FlowInspector3
                     {
                         // the V2 AG may have a V2/Mag and a V3/Mag these are the only options for selecting the V2 AG..
 
-                        if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_LOGS)
+                        if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_DATA)
                         {
                             bDoAGOldDownloadData = true;
                         }

@@ -14,7 +14,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
-using static FlowInspector3.DataExport;
 using static FlowInspector3.Utilities;
 
 namespace FlowInspector3
@@ -833,6 +832,15 @@ namespace FlowInspector3
                                     break;
                             }
                             break;
+                    }
+
+                    // The status window lists each step the process comes to, with the status
+                    // the step before it left.
+                    string Step = EOLProcessState + " " + EOLStateStep;
+                    if (EOLStatusWindow != null && Step != EOLStatusWindowLastStep)
+                    {
+                        EOLStatusWindowLastStep = Step;
+                        EOLStatusWindow.NewStatusText.Add(Step + ": " + Globals.StatusAtomicText);
                     }
                 }
             }

@@ -72,8 +72,10 @@ namespace FlowInspector3
 
         bool bCheckForArgumentFile = false;
         bool bDoEOLProcess = false;
-        EOLProcessStates EOLProcessState = EOLProcessStates.NOT_RUNNING;
-        EOLStateSteps EOLStateStep = EOLStateSteps.EOL_INITIALIZE_PROGRAM_START;
+        EOLProcessStates EOLProcessState = EOLProcessStates.INIT;
+        EOLStateSteps EOLStateStep = EOLStateSteps.INIT;
+        EOLStatusNotificationWindow EOLStatusWindow;
+        string EOLStatusWindowLastStep = "";
         bool bDoAutomaticUpdateCheck = false;
 
         bool bToggleGraph = false;
@@ -116,12 +118,12 @@ namespace FlowInspector3
                 InitializeToolbarButtons();
                 UpdateExpertModeControls();
 
-                // The UNKNOWN starting state goes into the history before both states are set to
-                // UNDEFINED. NO_FILE_OPEN below is set only as the next state, to be applied
+                // The UNKNOWN starting state goes into the history, and both states are UNKNOWN
+                // until then. NO_FILE_OPEN below is set only as the next state, to be applied
                 // through UpdateStateToolBarsAndMenus.
                 AddStateHistory(MainCurrentState);
-                MainCurrentState = MainWindowState.UNDEFINED;
-                MainNextState = MainWindowState.UNDEFINED;
+                MainCurrentState = MainWindowState.UNKNOWN;
+                MainNextState = MainWindowState.UNKNOWN;
 
                 jumpList.ShowRecentCategory = true;
                 System.Windows.Shell.JumpList.SetJumpList(System.Windows.Application.Current, jumpList);
@@ -220,6 +222,8 @@ namespace FlowInspector3
             string MethodName = MethodBase.GetCurrentMethod().Name;
             try
             {
+                EOLStatusWindow = new EOLStatusNotificationWindow();
+                EOLStatusWindow.Show();
             }
             catch (Exception ex)
             {
@@ -632,6 +636,7 @@ namespace FlowInspector3
                 }
                 else if (cmdText.CompareTo(" TestAllFTDataCommands ") == 0)
                 {
+                    TestAllFTDataCommands();
                 }
                 else if (cmdText.CompareTo(" TestAllMessageBoxes ") == 0)
                 {

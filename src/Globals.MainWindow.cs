@@ -14,19 +14,10 @@ namespace FlowInspector3
         }
 
         /// <summary>
-        /// Set to the open file's name (without its folder), or "" when none is open; read, it is
-        /// the main window's title: the program's title, then that name.
+        /// The open file's name without its folder, the main window's title while it is open; ""
+        /// when none is.
         /// </summary>
-        public static string MainWindowTitleWithLoadedFileNameOnly
-        {
-            get { return MainWindowFileNameOnly.Length > 0 ? ApplicationTitle + " - " + MainWindowFileNameOnly : ApplicationTitle; }
-            set { MainWindowFileNameOnly = value ?? ""; }
-        }
-
-        #region Also used by Windows
-        /// <summary>The open file's name, as MainWindowTitleWithLoadedFileNameOnly was set.</summary>
-        public static string MainWindowFileNameOnly { get; private set; } = "";
-        #endregion
+        public static string MainWindowTitleWithLoadedFileNameOnly = "";
 
         // The tool bar icons: a selected tool (events shown, filter applied, units changed) gets
         // the selected colour behind its icon, a disabled one the disabled background.
@@ -56,6 +47,9 @@ namespace FlowInspector3
         public static int LineSeriesCount = 0;
         public static int LineSeriesRenderCount = 0;
         public static bool RefreshChartBounds = false;
+
+        /// <summary>The AG logger type Detect found last, tried first by the next Detect.</summary>
+        public static DeviceTypes LastDetectedDevice = DeviceTypes.UNKNOWN;
 
         /// <summary>
         /// The most a logger's start date read back after a setup may differ from the one sent.

@@ -61,12 +61,12 @@ namespace FlowInspector3
         }
 
         /// <summary>
-        /// A firmware version as a logger reports it: printable ASCII, with no blanks. The
-        /// argument is optional; one that is missing is not known.
+        /// A firmware version as a logger reports it: printable ASCII, not blank. The argument is
+        /// optional; one that is missing is not known.
         /// </summary>
         public static bool IsEOLProcessDataloggerFirmwareVersionArgumentValid(string FirmwareVersion)
         {
-            return !string.IsNullOrEmpty(FirmwareVersion) && FirmwareVersion.All(c => c > ' ' && c <= '~');
+            return !string.IsNullOrWhiteSpace(FirmwareVersion) && FirmwareVersion.All(c => c >= ' ' && c <= '~');
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace FlowInspector3.Tests
             }
 
             Assert.True(Utilities.IsEOLProcessDataloggerFirmwareVersionArgumentValid("CP-14276_04.10"));
-            Assert.All(new[] { "", null, "04 10" }, version => Assert.False(Utilities.IsEOLProcessDataloggerFirmwareVersionArgumentValid(version)));
+            Assert.All(new[] { "", null, " ", "04.10\u00B5" }, version => Assert.False(Utilities.IsEOLProcessDataloggerFirmwareVersionArgumentValid(version)));
 
             // An earlier results file is deleted, and the test file is not left behind.
             string results = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");

@@ -47,8 +47,12 @@ namespace FlowInspector3
                 .CreateLogger();
             LogFile.LogStateInformation("Startup", e.Args);
             Utilities.ReadCommandLineArguments(e.Args);
+            // The main window sets its expert items before it loads the settings: its first
+            // activation sets them again, for the expert mode the settings hold.
+            Globals.ExpertMode_Changed = true;
 
             base.OnStartup(e);
+            // The main window, once the start is done.
             StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
         }
 

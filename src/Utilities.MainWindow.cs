@@ -61,15 +61,6 @@ namespace FlowInspector3
         }
 
         /// <summary>
-        /// A firmware version as a logger reports it: printable ASCII, not blank. The argument is
-        /// optional; one that is missing is not known.
-        /// </summary>
-        public static bool IsEOLProcessDataloggerFirmwareVersionArgumentValid(string FirmwareVersion)
-        {
-            return !string.IsNullOrWhiteSpace(FirmwareVersion) && FirmwareVersion.All(c => c >= ' ' && c <= '~');
-        }
-
-        /// <summary>
         /// The results file's folder must exist, an earlier results file there is deleted, and a
         /// new one must be possible to create; the test file is deleted again, so that
         /// CreateResultsFile starts it afresh. Each failure is shown to the operator.
@@ -210,16 +201,6 @@ namespace FlowInspector3
         public static void UpdateChangedBorder(TextBlock Text, bool Changed)
         {
             Text.Background = Changed ? Globals.BrushToolButtonSelectedForeground : System.Windows.Media.Brushes.Transparent;
-        }
-        #endregion
-
-        #region Also used by Windows
-        /// <summary>
-        /// Traces the entry to a function, or with FunctionExit its exit.
-        /// </summary>
-        public static void OutputFunction(string FunctionName, bool FunctionExit)
-        {
-            Trace.WriteLine((FunctionExit ? "FunctionExit: " : "FunctionEntry: ") + FunctionName);
         }
         #endregion
     }

@@ -25,10 +25,5 @@ namespace FlowInspector3
         /// <summary>The RTC time stamp interval in hours that the setup window has the logger set.</summary>
         public static int FTRTCInterval_ToSend = 24;
         #endregion
-
-        #region Also used by MainWindow
-        /// <summary>The open data file's name: set by MainWindow when a file opens, shown by the information window.</summary>
-        public static string MainWindowTitleWithLoadedFileNameOnly = "";
-        #endregion
     }
 }

@@ -833,6 +833,15 @@ namespace FlowInspector3
                             }
                             break;
                     }
+
+                    // The status window lists each step the process comes to, with the status
+                    // the step before it left.
+                    string Step = EOLProcessState + " " + EOLStateStep;
+                    if (EOLStatusWindow != null && Step != EOLStatusWindowLastStep)
+                    {
+                        EOLStatusWindowLastStep = Step;
+                        EOLStatusWindow.NewStatusText.Add(Step + ": " + Globals.StatusAtomicText);
+                    }
                 }
             }
             catch (Exception ex)

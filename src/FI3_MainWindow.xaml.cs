@@ -202,6 +202,7 @@ namespace FlowInspector3
          if (Globals.ExpertMode_Changed)
          {
             UpdateExpertModeControls();
+            Globals.ExpertMode_Changed = false;
          }
       }
 

@@ -567,8 +567,8 @@ namespace FlowInspector3
                                     // and not straight to COMPLETE.
                                     Globals.StartedWithArgumentsReturnValue = 1;
                                     // Entering RESULTS at INIT goes through WORKING and writes the
-                                    // results file from the normal path, so the COMPLETE_ERROR
-                                    // branch of RESULTS is not used here.
+                                    // results file from the normal path; RESULTS takes its
+                                    // COMPLETE_ERROR branch only when that write fails.
                                     EOLProcessState = EOLProcessStates.RESULTS;
                                     EOLStateStep = EOLStateSteps.INIT;
                                     break;
@@ -790,8 +790,7 @@ namespace FlowInspector3
 
                                 case EOLStateSteps.WORKING:
                                     //do difference check and write results file
-                                    Utilities.CreateResultsFile();
-                                    EOLStateStep = EOLStateSteps.COMPLETE_VALID;
+                                    EOLStateStep = Utilities.CreateResultsFile() ? EOLStateSteps.COMPLETE_VALID : EOLStateSteps.COMPLETE_ERROR;
                                     break;
 
                                 case EOLStateSteps.COMPLETE_VALID:

@@ -107,5 +107,36 @@ namespace FlowInspector3.Tests
             Assert.True(Utilities.IsEOLProcessResultsFileArgumentValidForCreating_TestCreate(results));
             Assert.False(File.Exists(results));
         }
+
+        [Fact]
+        public void ResultsFileRecordsTheCommandLineTheExitCodeAndEveryEndOfLineValue()
+        {
+            string results = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(results, "StartedWithArgumentsReturnValue=0\n");
+            (Globals.ArgumentString, Globals.ValidArgumentEOLResultsPath, Globals.StartedWithArgumentsReturnValue) = ("/eol FTRTC COM3 " + results, results, 6);
+            (Globals.ValidArgumentEOL_FlowRateCyclesFound, Globals.ValidArgumentEOL_FlowRateCyclesFoundValid) = (1, true);
+            (Globals.ValidArgumentEOL_RTCBatteryStatus, Globals.ValidArgumentEOL_SettingsSentDateTime) = ("RTC BATTERY LOW", new DateTime(2024, 5, 1, 8, 0, 15));
+            try
+            {
+                // As the process runs: the argument check clears an earlier file, the results step appends to a new one.
+                Assert.True(Utilities.IsEOLProcessResultsFileArgumentValidForCreating_TestCreate(results));
+                Assert.True(Utilities.CreateResultsFile());
+                string[] lines = File.ReadAllLines(results);
+                Assert.Equal(new[] { "CommandLine=/eol FTRTC COM3 " + results, "StartedWithArgumentsReturnValue=6" }, lines.Take(2));
+                Assert.Equal(typeof(Globals).GetFields().Count(f => f.Name.StartsWith("ValidArgumentEOL")), lines.Length - 2);
+                Assert.Contains("ValidArgumentEOLResultsPath=" + results, lines);
+                Assert.Contains("ValidArgumentEOL_FlowRateCyclesFound=1", lines);
+                Assert.Contains("ValidArgumentEOL_FlowRateCyclesFoundValid=True", lines);
+                Assert.Contains("ValidArgumentEOL_RTCBatteryStatus=RTC BATTERY LOW", lines);
+                Assert.Contains("ValidArgumentEOL_SettingsSentDateTime=05/01/2024 08:00:15", lines);
+            }
+            finally
+            {
+                (Globals.ArgumentString, Globals.ValidArgumentEOLResultsPath, Globals.StartedWithArgumentsReturnValue) = ("", "", 0);
+                (Globals.ValidArgumentEOL_FlowRateCyclesFound, Globals.ValidArgumentEOL_FlowRateCyclesFoundValid) = (0, false);
+                (Globals.ValidArgumentEOL_RTCBatteryStatus, Globals.ValidArgumentEOL_SettingsSentDateTime) = ("", DateTime.MinValue);
+                File.Delete(results);
+            }
+        }
     }
 }

@@ -186,6 +186,37 @@ namespace FlowInspector3.Tests
             }
         }
 
+        // The file information window's event export. FTEvent's constructor may show a message
+        // (WPF), so the event is given its decoded fields directly.
+        [Fact]
+        public void EventExportListsTheEventsInUTCOrInLocalTime()
+        {
+            var eventLog = new FTEventLog(Block(1));
+            var kFactorChanged = (FTEvent)RuntimeHelpers.GetUninitializedObject(typeof(FTEvent));
+            (kFactorChanged.OriginalIndex, kFactorChanged.EventID, kFactorChanged.UTCDateTime, kFactorChanged.FlowLogIndex_Next) = (0, FTEventFromID.KFACTOR_CHANGED, Start.AddMinutes(2), 2);
+            (kFactorChanged.EventDescriptionMoreInfo, kFactorChanged.PayloadDescriptionMoreInfo) = ("K-Factor Changed", "Previous: 1.25, New: 2.5");
+            eventLog.EventList.Add(kFactorChanged);
+            try
+            {
+                foreach (bool local in new[] { false, true })
+                {
+                    Globals.Settings_ExportDatesAsLocal = local;
+                    string csv = TempFile(".csv");
+                    Assert.True(Utilities.ExportEvents(csv, new FTMeterSettingsRead(FTSettings(), Start.AddMinutes(4)), eventLog, new FTFirmwareVersionRead(Block(1, "CP-14276_04.10", 0, "FT4", 0))));
+                    string[] lines = File.ReadAllLines(csv);
+                    Assert.Contains("Firmware Version,CP-14276_04.10", lines);
+                    Assert.Contains("Dates," + (local ? "Local" : "UTC"), lines);
+                    DateTime shown = local ? DateTime.SpecifyKind(Start.AddMinutes(2), DateTimeKind.Utc).ToLocalTime() : Start.AddMinutes(2);
+                    Assert.Equal(new[] { "Index,Date,Time,Event,Description,Details,Next Flow Value", shown.ToString("0,yyyy/MM/dd,HH:mm:ss") + ",KFACTOR_CHANGED,K-Factor Changed,\"Previous: 1.25, New: 2.5\",2" },
+                                 lines.SkipWhile(l => !l.StartsWith("Index")));
+                }
+            }
+            finally
+            {
+                Globals.Settings_ExportDatesAsLocal = false;
+            }
+        }
+
         [Fact]
         public void RecentFilesKeepTheNewestFirstWithoutRepeatsAndTrimToTheMaximum()
         {

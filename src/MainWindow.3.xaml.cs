@@ -79,8 +79,15 @@ namespace FlowInspector3
                                 UiServices.ClearBusyState();
 
                                 // The flag is set before the blocking message so that setup runs
-                                // again once the user dismisses it.
-                                bDoFTSetupDatalogging = true;
+                                // again once the user dismisses it, for the same kind of logger.
+                                if (DeviceType == DeviceTypes.FT_DATA)
+                                {
+                                    bDoFTSetupDatalogging = true;
+                                }
+                                else
+                                {
+                                    bDoAGNewSetupDatalogging = true;
+                                }
                                 // if we encounted error validating the settings, do not continue without a second chance
                                 Messages.DisplayMessageMeterSetupFailed(DeviceType, ErrorMessage, Description);
                             }

@@ -1103,14 +1103,16 @@ namespace FlowInspector3
         #endregion
         #endregion Private Methods
 
+        // The box is shown for the AG logger without RTC only; a change from the value read from
+        // the logger counts as unsaved, as the other inputs' changes do.
         private void StopWhenFull_Checked(object sender, RoutedEventArgs e)
         {
-
+            this._propertiesChanged = !Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
         }
 
         private void StopWhenFull_Unchecked(object sender, RoutedEventArgs e)
         {
-
+            this._propertiesChanged = Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
         }
     }
 }

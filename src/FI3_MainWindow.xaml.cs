@@ -164,7 +164,8 @@ namespace FlowInspector3
 
       /// <summary>
       /// Reads the FT logger's clock and settings again and again, with a longer pause before the
-      /// settings each time and without the retry prompts, and logs how many reads passed.
+      /// settings each time and without the retry prompts, and logs how many reads passed and how
+      /// each command went.
       /// </summary>
       public void TestAllFTDataCommands()
       {
@@ -174,9 +175,16 @@ namespace FlowInspector3
          {
             Globals.TestingAllCommands = true;
             Test3101ResetCounters();
+            int firstCommand = CommandResults.Commands.Count;
             foreach (int delay in new int[] { 0, 100, 250, 500, 1000, 2000 })
             {
                Test3101GetMeterSettings(DeviceTypes.FT_DATA, delay);
+            }
+            // Device's record of each command the test sent: how it was answered, and how fast.
+            foreach (CommandResult result in CommandResults.Commands.Skip(firstCommand))
+            {
+               LogFile.LogInfo(methodName, string.Format("#{0} {1}: Attempts {2}, Valid {3}, No Response {4}, Invalid {5}, Response Delay {6} ms",
+                  result.ID, result.Command, result.Attempts, result.ResponseValid, result.NoResponse, result.ResponseInvalid, result.CompleteReponseDelay.TotalMilliseconds), false, false);
             }
             Globals.StatusAtomicText = string.Format("Tested FT Data Commands: {0} Passed, {1} Failed", Test3101PassCount, Test3101FailCount);
             LogFile.LogWarning(string.Format("{0}: {1} Tests, {2} Passed, {3} Failed.", methodName, Test3101TotalCount, Test3101PassCount, Test3101FailCount), false, false);

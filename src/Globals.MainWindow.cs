@@ -14,10 +14,17 @@ namespace FlowInspector3
         }
 
         /// <summary>
-        /// The open file's name without its folder, the main window's title while it is open; ""
-        /// when none is.
+        /// Set to the open file's name (without its folder), or "" when none is open; read, it is
+        /// the main window's title: the program's title, then that name.
         /// </summary>
-        public static string MainWindowTitleWithLoadedFileNameOnly = "";
+        public static string MainWindowTitleWithLoadedFileNameOnly
+        {
+            get { return MainWindowFileNameOnly.Length > 0 ? ApplicationTitle + " - " + MainWindowFileNameOnly : ApplicationTitle; }
+            set { MainWindowFileNameOnly = value ?? ""; }
+        }
+
+        /// <summary>The open file's name, as MainWindowTitleWithLoadedFileNameOnly was set.</summary>
+        public static string MainWindowFileNameOnly { get; private set; } = "";
 
         // The tool bar icons: a selected tool (events shown, filter applied, units changed) gets
         // the selected colour behind its icon, a disabled one the disabled background.

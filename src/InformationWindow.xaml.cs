@@ -539,7 +539,7 @@ namespace FlowInspector3
 
                 if ((this.DeviceType == DeviceTypes.FT_DATA) || (this.DeviceType == DeviceTypes.AG_NEW_DATA))
                 {
-                    TextBlockFileNameUnderscoreSafe.Text = Globals.MainWindowTitleWithLoadedFileNameOnly;
+                    TextBlockFileNameUnderscoreSafe.Text = Globals.MainWindowFileNameOnly;
                     Label_StartDate_Label.Content = "Chart/Data Start UTC: ";
 
                     TextBlock_StartDate_UnderscoreSafe.Text += " (" + Globals.FTMeterSettings_ReadFromFile.StartDateUTC.ToString("yyyy/MM/dd h:mm:ss tt") + ")";
@@ -585,7 +585,7 @@ namespace FlowInspector3
                 else if (this.DeviceType == DeviceTypes.AG_V2_DATA)
                 {
                     // Data section
-                    TextBlockFileNameUnderscoreSafe.Text = Globals.MainWindowTitleWithLoadedFileNameOnly;
+                    TextBlockFileNameUnderscoreSafe.Text = Globals.MainWindowFileNameOnly;
                     Label_StartDate_Label.Content = "Chart/Data Start: ";
                     TextBlock_StartDate_UnderscoreSafe.Text += " (" + Globals.AGMeterSettings_ReadFromFile.StartDateLocal.ToString("yyyy/MM/dd h:mm:ss tt") + ")";
                     Label_MeterID_Label.Content = "Meter ID: ";

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Xml.Serialization;
 using Xunit;
 
@@ -15,34 +14,21 @@ namespace FlowInspector3.Tests
 {
     /// <summary>
     /// The data files (.dlf1, .dlf2) as a download saves them and OpenFile reads them, the flow
-    /// exports, and the recent files. Blocks are built as in DecoderTests. FlowValue's constructor
-    /// reaches a message box, so the exported values are given their decoded fields directly.
+    /// exports, and the recent files. Blocks are built by DecoderTests' builders. FlowValue's
+    /// constructor reaches a message box, so the exported values are given their decoded fields
+    /// directly.
     /// </summary>
     public class DataFileTests
     {
         private static readonly DateTime Start = new DateTime(2024, 5, 1, 8, 0, 0);
 
-        private static byte[] Block(params object[] parts)
-        {
-            return parts.SelectMany(p => p is string s ? Encoding.ASCII.GetBytes(s) : p as byte[] ?? new[] { Convert.ToByte(p) }).ToArray();
-        }
+        private static byte[] Block(params object[] parts) => DecoderTests.Block(parts);
 
-        private static byte[] BigEndian(ulong value, int count)
-        {
-            return Enumerable.Range(0, count).Select(i => (byte)(value >> (8 * (count - 1 - i)))).ToArray();
-        }
+        private static byte[] BigEndian(ulong value, int count) => DecoderTests.BigEndian(value, count);
 
-        private static byte[] FTSettings()
-        {
-            return Block(1, BigEndian((ulong)(Start - new DateTime(2000, 1, 1)).TotalSeconds, 4), "123456\0", "METER ID 1".PadRight(17, '\0'), BigEndian(60, 2), 1, "FT",
-                         BigEndian((ulong)BitConverter.DoubleToInt64Bits(1.25), 8), new byte[4], 0, BigEndian(3, 2), BigEndian(0, 5), BigEndian(0, 2));
-        }
+        private static byte[] FTSettings() => DecoderTests.FTSettings(Start, 3);
 
-        private static byte[] AGSettings()
-        {
-            return Block(BigEndian((ulong)(Start - new DateTime(2000, 1, 1)).TotalSeconds, 4), "654321\0", "AG ID".PadRight(17, '\0'), BigEndian(60, 2), 1, "IM",
-                         BigEndian(12500, 4), new byte[6], 0, BigEndian(2, 2), BigEndian(0, 5));
-        }
+        private static byte[] AGSettings() => DecoderTests.AGSettings(Start, true, 0, 2);
 
         private static string TempFile(string extension)
         {

@@ -14,34 +14,34 @@ namespace FlowInspector3.Tests
     {
         private static readonly DateTime Start = new DateTime(2024, 5, 1, 8, 0, 0);
 
-        private static byte[] Block(params object[] parts)
+        internal static byte[] Block(params object[] parts)
         {
             return parts.SelectMany(p => p is string s ? Encoding.ASCII.GetBytes(s) : p as byte[] ?? new[] { Convert.ToByte(p) }).ToArray();
         }
 
-        private static byte[] BigEndian(ulong value, int count)
+        internal static byte[] BigEndian(ulong value, int count)
         {
             return Enumerable.Range(0, count).Select(i => (byte)(value >> (8 * (count - 1 - i)))).ToArray();
         }
 
-        private static byte[] StartDate(DateTime date)
+        internal static byte[] StartDate(DateTime date)
         {
             return BigEndian((ulong)(date - new DateTime(2000, 1, 1)).TotalSeconds, 4);
         }
 
-        private static byte[] Text(string text, int length)
+        internal static byte[] Text(string text, int length)
         {
             return Encoding.ASCII.GetBytes(text.PadRight(length, '\0'));
         }
 
-        private static byte[] FTSettings(DateTime start, ushort flowLogIndex, byte version = 1)
+        internal static byte[] FTSettings(DateTime start, ushort flowLogIndex, byte version = 1)
         {
             return Block(version, StartDate(start), Text("123456", 7), Text("METER ID 1", 17), BigEndian(60, 2), 1, "FT",
                          BigEndian((ulong)BitConverter.DoubleToInt64Bits(1.25), 8), new byte[4], 0, BigEndian(flowLogIndex, 2),
                          BigEndian(0, 5), BigEndian(7, 2));
         }
 
-        private static byte[] AGSettings(DateTime start, bool stopWhenFull, byte wrapCount, ushort flowLogIndex)
+        internal static byte[] AGSettings(DateTime start, bool stopWhenFull, byte wrapCount, ushort flowLogIndex)
         {
             return Block(StartDate(start), Text("654321", 7), Text("AG ID", 17), BigEndian(60, 2), stopWhenFull ? 1 : 0, "IM",
                          BigEndian(12500, 4), new byte[6], wrapCount, BigEndian(flowLogIndex, 2), BigEndian(0, 5));

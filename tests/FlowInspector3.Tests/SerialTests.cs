@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using Xunit;
 
 namespace FlowInspector3.Tests
@@ -12,10 +11,7 @@ namespace FlowInspector3.Tests
     /// </summary>
     public class SerialTests
     {
-        private static byte[] Bytes(params object[] parts)
-        {
-            return parts.SelectMany(p => p is string s ? Encoding.ASCII.GetBytes(s) : p as byte[] ?? new[] { Convert.ToByte(p) }).ToArray();
-        }
+        private static byte[] Bytes(params object[] parts) => DecoderTests.Block(parts);
 
         private static bool CRCValid(byte[] message)
         {

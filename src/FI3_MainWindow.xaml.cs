@@ -356,7 +356,6 @@ namespace FlowInspector3
          if (e.ClickCount == 2 && Keyboard.Modifiers == ModifierKeys.Control)
          {
             Globals.ExpertMode = !Globals.ExpertMode;
-            Globals.ExpertMode_Changed = true;
             LogFile.LogWarning(string.Format("Expert Mode: {0}", Globals.ExpertMode), false, false);
             UpdateExpertModeControls();
          }

@@ -196,8 +196,6 @@ namespace FlowInspector3
          finally
          {
             Globals.TestingAllCommands = false;
-            SetNextStateIfViewModeValid(methodName);
-            UiServices.ClearBusyState();
          }
       }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Controls;
 
@@ -36,10 +37,10 @@ namespace FlowInspector3
 
         /// <summary>
         /// The descriptions of PulseConverterObject.m_VDesc and m_VTotalDesc, index for index, in
-        /// plain ASCII for text files.
+        /// plain ASCII for text files ("m³" as "m3").
         /// </summary>
-        public static string[] m_VDescForTextExport = new string[] { "G", "L", "ft3", "m3", "ML", "MG", "B", "IG", "MIG" };
-        public static string[] m_VTotalDescForTextExport = new string[] { "G", "Gk", "MG", "L", "kL", "ML", "B", "m3", "m3k", "M ft3", "IG", "IGk", "MIG", "AI", "AF" };
+        public static string[] m_VDescForTextExport = PulseConverterObject.m_VDesc.Select(d => d.Replace('³', '3')).ToArray();
+        public static string[] m_VTotalDescForTextExport = PulseConverterObject.m_VTotalDesc.Select(d => d.Replace('³', '3')).ToArray();
 
         #region Data Objects
         // Read from the attached data logger.

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-
 namespace FlowInspector3
 {
     /// <summary>
@@ -20,7 +17,7 @@ namespace FlowInspector3
 
         public static string GetApplicationRecentFileListXMLFileName()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FlowInspector3", "FlowInspector3.RecentFiles.xml");
+            return GetApplicationDataFilePath("FlowInspector3.RecentFiles.xml");
         }
     }
 }

@@ -205,14 +205,19 @@ namespace FlowInspector3
         /// <summary>
         /// The program's files live in the user's local application data, under FlowInspector3.
         /// </summary>
+        private static string GetApplicationDataFilePath(string FileName)
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FlowInspector3", FileName);
+        }
+
         public static string GetApplicationLogFilePath()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FlowInspector3", "FlowInspector3.log");
+            return GetApplicationDataFilePath("FlowInspector3.log");
         }
 
         public static string GetApplicationIniFilePath()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FlowInspector3", "FlowInspector3.ini");
+            return GetApplicationDataFilePath("FlowInspector3.ini");
         }
         #endregion
     }

@@ -1,6 +1,7 @@
 using FlowInspector3.Properties;
 using Serilog;
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -76,7 +77,7 @@ namespace FlowInspector3
             {
                 if (!Globals.WindowPlacements.TryGetValue(window.GetType().Name, out string saved))
                     return;
-                int[] v = saved.Split(',').Select(int.Parse).ToArray();
+                int[] v = saved.Split(',').Select(p => int.Parse(p, CultureInfo.InvariantCulture)).ToArray();
                 WINDOWPLACEMENT placement = new WINDOWPLACEMENT
                 {
                     length = Marshal.SizeOf(typeof(WINDOWPLACEMENT)),
@@ -104,7 +105,7 @@ namespace FlowInspector3
             {
                 GetWindowPlacement(new WindowInteropHelper(window).Handle, out WINDOWPLACEMENT placement);
                 RECT r = placement.normalPosition;
-                Globals.WindowPlacements[window.GetType().Name] = string.Join(",", placement.showCmd, r.Left, r.Top, r.Right, r.Bottom);
+                Globals.WindowPlacements[window.GetType().Name] = FormattableString.Invariant($"{placement.showCmd},{r.Left},{r.Top},{r.Right},{r.Bottom}");
             }
             catch (Exception ex)
             {

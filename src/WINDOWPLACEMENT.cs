@@ -64,7 +64,7 @@ namespace FlowInspector3
         private static extern bool SetWindowPlacement(IntPtr hWnd, [In] ref WINDOWPLACEMENT lpwndpl);
 
         [DllImport("user32.dll")]
-        private static extern bool GetWindowPlacement(IntPtr hWnd, out WINDOWPLACEMENT lpwndpl);
+        private static extern bool GetWindowPlacement(IntPtr hWnd, ref WINDOWPLACEMENT lpwndpl);
 
         /// <summary>
         /// Applies the window's saved placement, if it has one. A window saved minimized comes back
@@ -103,7 +103,9 @@ namespace FlowInspector3
             string ThisFuncName = System.Reflection.MethodBase.GetCurrentMethod().Name;
             try
             {
-                GetWindowPlacement(new WindowInteropHelper(window).Handle, out WINDOWPLACEMENT placement);
+                // GetWindowPlacement, like SetWindowPlacement, asks for the length to be set first.
+                WINDOWPLACEMENT placement = new WINDOWPLACEMENT { length = Marshal.SizeOf(typeof(WINDOWPLACEMENT)) };
+                GetWindowPlacement(new WindowInteropHelper(window).Handle, ref placement);
                 RECT r = placement.normalPosition;
                 Globals.WindowPlacements[window.GetType().Name] = FormattableString.Invariant($"{placement.showCmd},{r.Left},{r.Top},{r.Right},{r.Bottom}");
             }

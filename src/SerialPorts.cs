@@ -32,8 +32,9 @@ namespace FlowInspector3
             try
             {
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Name, Manufacturer, PNPDeviceID FROM Win32_PnPEntity WHERE Name LIKE '%(COM%'"))
+                using (ManagementObjectCollection devices = searcher.Get())
                 {
-                    foreach (ManagementBaseObject device in searcher.Get())
+                    foreach (ManagementBaseObject device in devices)
                     {
                         string name = device["Name"] as string ?? "";
                         SerialPortInfo port = ports.FirstOrDefault(p => name.Contains("(" + p.Name + ")"));

@@ -182,15 +182,5 @@ namespace FlowInspector3
             ByteArrayCopyToPosition(settings.BytesFromData, ref Bytes, DeviceType == DeviceTypes.AG_V2_DATA ? 4 : 5);
         }
         #endregion
-
-        #region Also used by MainWindow
-        /// <summary>
-        /// A firmware version, as a logger reports it: printable ASCII, not empty.
-        /// </summary>
-        public static bool IsEOLProcessDataloggerFirmwareVersionArgumentValid(string FirmwareVersion)
-        {
-            return !string.IsNullOrWhiteSpace(FirmwareVersion) && FirmwareVersion.All(c => c >= 0x20 && c <= 0x7E);
-        }
-        #endregion
     }
 }

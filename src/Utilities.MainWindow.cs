@@ -61,6 +61,14 @@ namespace FlowInspector3
         }
 
         /// <summary>
+        /// A firmware version, as a logger reports it: printable ASCII, not empty.
+        /// </summary>
+        public static bool IsEOLProcessDataloggerFirmwareVersionArgumentValid(string FirmwareVersion)
+        {
+            return !string.IsNullOrWhiteSpace(FirmwareVersion) && FirmwareVersion.All(c => c >= 0x20 && c <= 0x7E);
+        }
+
+        /// <summary>
         /// The results file's folder must exist, an earlier results file there is deleted, and a
         /// new one must be possible to create; the test file is deleted again, so that
         /// CreateResultsFile starts it afresh. Each failure is shown to the operator.

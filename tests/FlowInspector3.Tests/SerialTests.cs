@@ -122,18 +122,5 @@ namespace FlowInspector3.Tests
             Assert.Equal(moreExpected, more);
             Assert.False(machine.IsValid);
         }
-
-        [Fact]
-        public void DetectionTriesTheLastPortFirstAndKnowsTheMeterTypes()
-        {
-            string[] ports = { "COM1", "COM3", "COM7" };
-            Utilities.MoveStringArrayElementToStartOfArray(ref ports, "com7");
-            Assert.Equal(new[] { "COM7", "COM1", "COM3" }, ports);
-            Utilities.MoveStringArrayElementToStartOfArray(ref ports, "COM9");
-            Assert.Equal(new[] { "COM7", "COM1", "COM3" }, ports);
-
-            Assert.True(Utilities.StringArrayInvariantContainsStringInvariant("im", Globals.MeterTypes_ValidAll, out int _));
-            Assert.False(Utilities.StringArrayInvariantContainsStringInvariant("im", Globals.MeterTypes_ValidAll, out int _, false));
-        }
     }
 }

@@ -100,12 +100,6 @@ namespace FlowInspector3.Tests
 
             Assert.True(Utilities.IsEOLProcessDataloggerFirmwareVersionArgumentValid("CP-14276_04.10"));
             Assert.All(new[] { "", null, " ", "04.10\u00B5" }, version => Assert.False(Utilities.IsEOLProcessDataloggerFirmwareVersionArgumentValid(version)));
-
-            // An earlier results file is deleted, and the test file is not left behind.
-            string results = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllText(results, "StartedWithArgumentsReturnValue=0");
-            Assert.True(Utilities.IsEOLProcessResultsFileArgumentValidForCreating_TestCreate(results));
-            Assert.False(File.Exists(results));
         }
 
         [Fact]
@@ -118,8 +112,9 @@ namespace FlowInspector3.Tests
             (Globals.ValidArgumentEOL_RTCBatteryStatus, Globals.ValidArgumentEOL_SettingsSentDateTime) = ("RTC BATTERY LOW", new DateTime(2024, 5, 1, 8, 0, 15));
             try
             {
-                // As the process runs: the argument check clears an earlier file, the results step appends to a new one.
+                // As the process runs: the argument check clears an earlier file, and leaves no test file behind; the results step appends to a new one.
                 Assert.True(Utilities.IsEOLProcessResultsFileArgumentValidForCreating_TestCreate(results));
+                Assert.False(File.Exists(results));
                 Assert.True(Utilities.CreateResultsFile());
                 string[] lines = File.ReadAllLines(results);
                 Assert.Equal(new[] { "CommandLine=/eol FTRTC COM3 " + results, "StartedWithArgumentsReturnValue=6" }, lines.Take(2));

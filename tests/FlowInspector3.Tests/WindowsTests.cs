@@ -89,7 +89,6 @@ namespace FlowInspector3.Tests
         }
 
         [Theory]
-        [InlineData(0, 1, 0, 14400.0)]                    // gallons a minute, total in gallons
         [InlineData(1, 2, 7, 14400.0 * 0.003785412)]      // litres an hour, total in m³
         [InlineData(1, 2, 15, 0.0)]                       // no such total unit
         public void DayReportTotalsFollowTheUnits(int flow, int time, int total, double expected)

@@ -18,9 +18,11 @@ namespace FlowInspector3.Tests
     /// constructor reaches a message box, so the exported values are given their decoded fields
     /// directly.
     /// </summary>
-    public class DataFileTests
+    public class DataFileTests : IDisposable
     {
         private static readonly DateTime Start = new DateTime(2024, 5, 1, 8, 0, 0);
+
+        private readonly List<string> tempFiles = new List<string>();
 
         private static byte[] Block(params object[] parts) => DecoderTests.Block(parts);
 
@@ -30,10 +32,16 @@ namespace FlowInspector3.Tests
 
         private static byte[] AGSettings() => DecoderTests.AGSettings(Start, true, 0, 2);
 
-        private static string TempFile(string extension)
+        private string TempFile(string extension)
         {
             Assert.True(Utilities.CreateTemporaryFileInTEMP(extension, out string path));
+            tempFiles.Add(path);
             return path;
+        }
+
+        public void Dispose()
+        {
+            tempFiles.ForEach(File.Delete);
         }
 
         private static void SetFTDownload()

@@ -16,7 +16,8 @@ namespace FlowInspector3
         // STX, the command, ACK (0x06) and ETX, then either the same message form with its data
         // (a read), the same 4 bytes with COMMAND COMPLETE (0x09) (a write), or nothing more (a
         // reset). Even command bytes write, odd ones read; READ_FLOW_LOG (0x23) and READ_EVENT_LOG
-        // (0x25) are the values the logger records in its event log (MeterActionEventIDs).
+        // (0x25) are the values the logger records in its event log (MeterActionEventIDs). The code
+        // fixes only those and the clock's 0x26/0x27: the other command bytes are chosen values.
         public static byte[] ByteArraySetFTMeterSettings = Utilities.ByteArrayConcatenate(new byte[] { 0x20, 0x00, 0x00, 0x20, 0x01 }, new byte[31 + 2]);
         public static byte[] ByteArrayGetFTMeterSettings = new byte[] { 0x21, 0x00, 0x00, 0x00, 0x0A, 0x18 };
         public static byte[] ByteArraySetFTClearEEPROM = new byte[] { 0x22, 0x00, 0x00, 0x00, 0x0A, 0x5C };
@@ -55,7 +56,8 @@ namespace FlowInspector3
         public static string LastCOMPort_AG_V2_Data = "";
 
         // The two-character meter types the loggers report (IDType2): "IM" for the AG without
-        // RTC, and for the others the model names of MeterTypeFromIDUshort.
+        // RTC (the code names it), and for the others values chosen from the model names of
+        // MeterTypeFromIDUshort, which a real logger's own types must replace.
         public static string[] MeterTypes_AGValidVersion3 = new string[] { "A9", "A3" };
         public static string[] MeterTypes_FTValid = new string[] { "F3", "F4", "F5" };
         public static string[] MeterTypes_ValidAll = new string[] { "IM" }.Concat(MeterTypes_AGValidVersion3).Concat(MeterTypes_FTValid).ToArray();

@@ -7,8 +7,7 @@ using System.Windows.Input;
 namespace FlowInspector3
 {
     /// <summary>
-    /// Lists the system's COM ports with what is known of each (SerialPorts.GetSerialPortsInfo);
-    /// Refresh reads them again.
+    /// Lists the system's COM ports with what is known of each (SerialPorts.GetSerialPortsInfo).
     /// </summary>
     public partial class COMPortsWindow : Window
     {
@@ -32,8 +31,6 @@ namespace FlowInspector3
                 LogFile.LogError(MethodName, ex);
             }
         }
-
-        private void ButtonRefresh_Click(object sender, ExecutedRoutedEventArgs e) { ListCOMPorts(); }
 
         private void ButtonClose_Click(object sender, ExecutedRoutedEventArgs e) { Close(); }
     }

@@ -214,7 +214,7 @@ namespace FlowInspector3
                         else
                         {
                             var SomeLines = new string[Array.Length];
-                            StringArrayCopy(Array, 0);
+                            StringArrayCopy(Array);
                         }
                     }
                 }

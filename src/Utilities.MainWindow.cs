@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -56,8 +55,7 @@ namespace FlowInspector3
         /// </summary>
         public static bool IsEOLProcessCOMPortArgumentValid(string COMPort)
         {
-            return Regex.IsMatch(COMPort ?? "", @"^COM[1-9][0-9]*$") &&
-                Globals.ValidArgumentEOL_COMPortsInSystemList.Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries).Contains(COMPort);
+            return Globals.ValidArgumentEOL_COMPortsInSystemList.Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries).Contains(COMPort);
         }
 
         /// <summary>

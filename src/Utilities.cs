@@ -198,7 +198,7 @@ namespace FlowInspector3
             return Encoding.ASCII.GetBytes(Text);
         }
 
-        public static string[] StringArrayCopy(string[] Source, int StartIndex)
+        public static string[] StringArrayCopy(string[] Source, int StartIndex = 0)
         {
             return Source.Skip(StartIndex).ToArray();
         }

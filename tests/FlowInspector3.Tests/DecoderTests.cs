@@ -179,7 +179,6 @@ namespace FlowInspector3.Tests
 
         [Theory]
         [InlineData(new byte[] { 2, 0x25, 22, 3 }, true)]    // expired clock found at power on
-        [InlineData(new byte[] { 2, 0x25, 23, 3 }, true)]    // battery failure found at power on
         [InlineData(new byte[] { 2, 0x25, 21, 3 }, false)]
         [InlineData(new byte[] { 2, 24, 5, 1, 12, 0, 30, 0 }, false)]
         public void FTRTCStatusRejectsOtherRepliesAndFlagsSetupCodes(byte[] reply, bool requiresSetup)

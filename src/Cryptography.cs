@@ -531,11 +531,14 @@ namespace FlowInspector3
 
                 //#########
 
+                string testDataPath = "";
+                string outEncryptedFile = "";
+                string outDecryptedFile = "";
+
                 try
                 {
                     //*************** Create Temp Test Data File
 
-                    string testDataPath;
                     // The self-test runs a full encrypt, decrypt and compare cycle on a temp file.
                     // SymmetricEncryptionValidated becomes true only if the contents match.
                     bool bCreateFile = Utilities.CreateTemporaryFileInTEMP(".txt", out testDataPath);
@@ -577,7 +580,6 @@ namespace FlowInspector3
 
                     //***************** Encrypt Test Data File with Symmetric Key
 
-                    string outEncryptedFile;
 
                     // Calls the private routine directly, because the public wrapper would refuse
                     // while the validated flag is still false.
@@ -595,7 +597,6 @@ namespace FlowInspector3
 
                     //***************** Decrypt Encrypted File with Symmetric Key
 
-                    string outDecryptedFile;
 
                     if (!InitializeDecryptFile(out outDecryptedFile, false, outEncryptedFile,SymmetricKey))
                     {
@@ -642,6 +643,14 @@ namespace FlowInspector3
                 finally
                 {
                     LogFile.LogInfo(NameOfCallingFunction, "Symmetric Key Encryption Library Verification took " + DateTime.Now.Subtract(StartTime).TotalMilliseconds.ToString() + " ms to complete.");
+                    // The self-test's files in TEMP go with it.
+                    foreach (string TestFile in new[] { testDataPath, outEncryptedFile, outDecryptedFile })
+                    {
+                        if (TestFile.Length > 0)
+                        {
+                            Utilities.DeleteFile(TestFile);
+                        }
+                    }
                 }
             }
 
@@ -1017,11 +1026,18 @@ namespace FlowInspector3
 
                 //#########
 
+                string testDataPath = "";
+                string testPubKeyPath = "";
+                string outEncryptedFile = "";
+                string outDecryptedFile = "";
+                string outEncryptedFile2 = "";
+                string outDecryptedFile2 = "";
+                string outDecryptedFile3 = "";
+
                 try
                 {
                     //*************** Create Temp Test Data File
 
-                    string testDataPath;
                     // The self-test sequence is: encrypt and decrypt with the stored pair, export
                     // the public key, encrypt with the imported public key, check that decrypting
                     // with it alone fails, then decrypt with the reloaded pair and compare CRCs.
@@ -1034,7 +1050,6 @@ namespace FlowInspector3
                         return false;
                     }
 
-                    string testPubKeyPath;
                     // The temp public key file is overwritten by the export below.
                     bool bCreatePubKeyFile = Utilities.CreateTemporaryFileInTEMP(".txt", out testPubKeyPath);
 
@@ -1086,7 +1101,6 @@ namespace FlowInspector3
 
                     //***************** Encrypt Test Data File with PrivateKey
 
-                    string outEncryptedFile;
 
                     if (!InitializeEncryptFile(out outEncryptedFile,true,false, testDataPath))
                     {
@@ -1102,7 +1116,6 @@ namespace FlowInspector3
 
                     //***************** Decrypt Encrypted File with PrivateKey
 
-                    string outDecryptedFile;
 
                     // This decrypt confirms the pair can open its own output before the public-key
                     // steps begin.
@@ -1126,7 +1139,6 @@ namespace FlowInspector3
                         return false;
                     }
 
-                    string outEncryptedFile2;
 
                     if (!InitializeEncryptFile(out outEncryptedFile2, true, true, testDataPath))
                     {
@@ -1142,7 +1154,6 @@ namespace FlowInspector3
 
                     //***************** Attempt to Decrypt Encrypted File AGAIN using only the public key => THIS SHOULD FAIL
 
-                    string outDecryptedFile2;
                     // Success here means the test fails, because a public-only key is expected not
                     // to unwrap the AES key. The error is logged inside and returns false, which
                     // this step treats as the pass.
@@ -1160,7 +1171,6 @@ namespace FlowInspector3
                         return false;
                     }
 
-                    string outDecryptedFile3;
                     if (!InitializeDecryptFile(out outDecryptedFile3, true, outEncryptedFile2))
                     {
                         LogFile.LogWarning(NameOfCallingFunction, ErrorHelper + "Unable to decrypt file with private key, test file: '" + testDataPath + "', encrypted second file: '" + outEncryptedFile2 + "', decrypted third file: '" + outDecryptedFile3 + "'.", false, false);
@@ -1204,6 +1214,14 @@ namespace FlowInspector3
                 {
                     {
                         LogFile.LogInfo(NameOfCallingFunction, "Asymmetric Encryption Library Verification took " + DateTime.Now.Subtract(StartTime).TotalMilliseconds.ToString() + " ms to complete.", false, false);
+                    }
+                    // The self-test's files in TEMP go with it.
+                    foreach (string TestFile in new[] { testDataPath, testPubKeyPath, outEncryptedFile, outDecryptedFile, outEncryptedFile2, outDecryptedFile2, outDecryptedFile3 })
+                    {
+                        if (TestFile.Length > 0)
+                        {
+                            Utilities.DeleteFile(TestFile);
+                        }
                     }
                 }
             }
@@ -1277,14 +1295,18 @@ namespace FlowInspector3
 
                     cspp.KeyContainerName = _keyName;
 
-                    rsa = new RSACryptoServiceProvider(cspp);
+                    // The imported key is held apart from the container, so the stored pair keeps
+                    // its private half.
+                    rsa = new RSACryptoServiceProvider();
 
                     String keytxt = sr.ReadToEnd();
+
+                    sr.Close();
 
                     // Throws on malformed XML. The catch reports that as a failed import.
                     rsa.FromXmlString(keytxt);
 
-                    rsa.PersistKeyInCsp = true;
+                    rsa.PersistKeyInCsp = false;
 
                     if (rsa.PublicOnly == true)
                     {
@@ -1294,8 +1316,6 @@ namespace FlowInspector3
                     {
                         Message = "Key: " + cspp.KeyContainerName + " - Full Key Pair";
                     }
-
-                    sr.Close();
 
                     #endregion
 
@@ -1419,6 +1439,8 @@ namespace FlowInspector3
 
                 EncryptedFileCreated = "";
 
+                string TempEncryptedDataFile = "";
+
                 try
                 {
                     if (AsymmetricTrue_SymmetricFalse == true)
@@ -1476,7 +1498,6 @@ namespace FlowInspector3
                     }
                     //******************* Use Temp File for Encrypt process
 
-                    string TempEncryptedDataFile;
                     // Working in a temp file keeps the final file untouched until encryption has
                     // fully succeeded.
                     bool bCreateFile = Utilities.CreateTemporaryFileInTEMP(".bin", out TempEncryptedDataFile);
@@ -1582,6 +1603,14 @@ namespace FlowInspector3
                     EncryptedFileCreated = "";
                     return TrueIfSuccess;
                 }
+                finally
+                {
+                    // The working copy in TEMP goes once the result is copied or has failed.
+                    if (TempEncryptedDataFile.Length > 0)
+                    {
+                        Utilities.DeleteFile(TempEncryptedDataFile);
+                    }
+                }
             }
 
             private bool AsymmetricKeyPair_EncryptFile(FileInfo SourceFileInfo, FileInfo DestFileInfo, out String FinalEncryptedFile)
@@ -1651,7 +1680,7 @@ namespace FlowInspector3
                             byte[] data = new byte[blockSizeBytes];
                             int bytesRead = 0;
 
-                            using (FileStream inFs = new FileStream(SourceFileInfo.FullName, FileMode.Open))
+                            using (FileStream inFs = new FileStream(SourceFileInfo.FullName, FileMode.Open, FileAccess.Read))
                             {
                                 do
                                 {
@@ -1696,6 +1725,8 @@ namespace FlowInspector3
                 bool TrueIfSuccess = false;
 
                 DecryptedFileCreated = "";
+
+                string TempDecryptedDataFile = "";
 
                 try
                 {
@@ -1763,7 +1794,6 @@ namespace FlowInspector3
 
                     //****************** Use Temporary File for Decrypt process
 
-                    string TempDecryptedDataFile;
                     bool bCreateFile = Utilities.CreateTemporaryFileInTEMP(".bin", out TempDecryptedDataFile);
 
 
@@ -1861,6 +1891,14 @@ namespace FlowInspector3
                     DecryptedFileCreated = "";
                     return TrueIfSuccess;
                 }
+                finally
+                {
+                    // The working copy in TEMP goes once the result is copied or has failed.
+                    if (TempDecryptedDataFile.Length > 0)
+                    {
+                        Utilities.DeleteFile(TempDecryptedDataFile);
+                    }
+                }
             }
 
             /// <summary>
@@ -1882,7 +1920,7 @@ namespace FlowInspector3
                     byte[] LenK = new byte[4];
                     byte[] LenIV = new byte[4];
 
-                    using (FileStream inFs = new FileStream(SourceFileInfo.FullName, FileMode.Open))
+                    using (FileStream inFs = new FileStream(SourceFileInfo.FullName, FileMode.Open, FileAccess.Read))
                     {
                         inFs.Seek(0, SeekOrigin.Begin);
                         inFs.Seek(0, SeekOrigin.Begin);

@@ -720,7 +720,7 @@ namespace FlowInspector3
                             if (Utilities.IsFileValid(PromptedFile))
                             {
                                 _encryptPublicKeyFile = PromptedFile;
-                                _decryptedFile = "";
+                                _encryptedFile = "";
                                 bUpdateDisplay = true;
                             }
                         }

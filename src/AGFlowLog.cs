@@ -192,6 +192,7 @@ namespace FlowInspector3
                 if (Valid == false)
                 {
                     LogFile.LogWarning(m, "Unable to create List of FlowValue Objects, raw = NULL, cannot continue.", false, false);
+                    return;
                 }
 
                 // The list is rebuilt from scratch, so calling this again replaces earlier
@@ -244,6 +245,7 @@ namespace FlowInspector3
                 if (Valid == false)
                 {
                     LogFile.LogWarning(m, "Unable to create List of Wrapped FlowValue Objects, raw = NULL, cannot continue.", false, false);
+                    return;
                 }
 
                 FlowValues = new List<FlowValue>();
@@ -316,11 +318,10 @@ namespace FlowInspector3
                 }
 
                 sb.Append("Data Log (Raw Hex Bytes):\n");
-                // Hex dump in 1000-byte chunks starting at offset 1, so the first byte is never
-                // shown.
-                for (int i = 0; (i * 1000) < (raw.Length - 1); i++)
+                // Hex dump in 1000-byte chunks from offset 0, one chunk per line.
+                for (int i = 0; (i * 1000) <= (raw.Length - 1); i++)
                 {
-                    sb.Append(Utilities.ByteArrayToHexForDisplay(Utilities.ByteArraySubarray(raw, (i * 1000) + 1, 1000)) + Environment.NewLine);
+                    sb.Append(Utilities.ByteArrayToHexForDisplay(Utilities.ByteArraySubarray(raw, i * 1000, 1000)) + Environment.NewLine);
                 }
                 sb.Append(String.Format("Valid: {0}\n", Valid));
                 sb.Append(String.Format("Length of Original Byte[]: {0}\n", raw.Length));

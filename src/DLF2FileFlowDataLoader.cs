@@ -83,11 +83,9 @@ namespace FlowInspector3
                             if (Globals.FTEventLogObject_ReadFromFile.EventList[i].UTCDateTime >= dateTimeEarliest)
                             {
                                 // An event's FlowLogIndex_Next is used as its index into
-                                // FlowValues; an index above Count falls back to 1, and an index
-                                // equal to Count is clamped to the last reading below. With a
-                                // single reading, the fallback of 1 is still past the end and
-                                // throws, which the catch logs.
-                                int nextItemIndexToSearch = (Globals.FTEventLogObject_ReadFromFile.EventList[i].FlowLogIndex_Next <= Globals.FTFlowLogObject_ReadFromFile.FlowValues.Count) ? Globals.FTEventLogObject_ReadFromFile.EventList[i].FlowLogIndex_Next : 1;
+                                // FlowValues; an index above Count falls back to Count, and an
+                                // index equal to Count is clamped to the last reading below.
+                                int nextItemIndexToSearch = (Globals.FTEventLogObject_ReadFromFile.EventList[i].FlowLogIndex_Next <= Globals.FTFlowLogObject_ReadFromFile.FlowValues.Count) ? Globals.FTEventLogObject_ReadFromFile.EventList[i].FlowLogIndex_Next : Globals.FTFlowLogObject_ReadFromFile.FlowValues.Count;
                                 if (nextItemIndexToSearch > Globals.FTFlowLogObject_ReadFromFile.FlowValues.Count)
                                 {
                                     nextItemIndexToSearch = 0;

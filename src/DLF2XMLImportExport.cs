@@ -63,8 +63,8 @@ namespace FlowInspector3
                 result.Append(string.Format("Flow Log Checksum: {0}\n", FlowLogChecksum));
                 result.Append("Flow Log Hex: " + Utilities.ByteArrayToHexForDisplay(FlowLogData) + "\n");
                 result.Append(string.Format("Flow Log Length: {0}\n", FlowLogData.Length));
-                result.Append(string.Format("LogText Checksum: {0}\n", Utilities.ByteArrayModbusCRCAsUShort(Utilities.StringToByteArray(LogText))));
-                result.Append(string.Format("Binary Timestamp: {0}\n", Utilities.ByteArrayCRC16_CITT(Utilities.StringToByteArray(LogText))));
+                result.Append(string.Format("LogText Checksum: {0}\n", LogTextChecksum));
+                result.Append(string.Format("Binary Timestamp: {0}\n", BinaryTimestamp));
             }
             catch (Exception ex)
             {

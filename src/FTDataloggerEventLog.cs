@@ -408,10 +408,8 @@ namespace FlowInspector3
                   sb.Append($"Payload_FlowValuesOverrangeCountSinceReset: {Payload_FlowValuesOverrangeCountSinceReset}\n");
                   break;
 
-               // FIRMWARE_UPDATE records parse a K-factor, but here the firmware version string is
-               // printed, and for this event that string is never set.
                case FTEventFromID.FIRMWARE_UPDATE:
-                  sb.Append("Payload_ASCIIFirmwareVersion_Brief: " + Payload_ASCIIFirmwareVersion_Brief + "\n");
+                  sb.Append($"Payload_KFactor_InitializeEvent_andFirmwareUpdate: {Payload_KFactor_InitializeEvent_andFirmwareUpdate}\n");
                   break;
 
                case FTEventFromID.SET_FACTORY_COMMAND:

@@ -70,7 +70,7 @@ namespace FlowInspector3
             // Populate Data....
             try
             {
-                byte[] dtAsBytes = Utilities.DateTimeToDLByteArray(StartDateUTC);
+                byte[] dtAsBytes = Utilities.DateTimeToDLByteArray(DeviceType == DeviceTypes.AG_V2_DATA ? AGOnly_StartDateLocal : StartDateUTC);
                 byte[] MeterNumberAsBytes = Utilities.ByteArrayPadNullsWithTrim(Utilities.StringToByteArray(DLNText7), 7);
                 byte[] MeterIDAsBytes = Utilities.ByteArrayPadNullsWithTrim(Utilities.StringToByteArray(DLIDText17), 17);
                 byte[] CycleAsBytes = Utilities.UShortToByteArray(PulseCyclePeriod2Bytes);

@@ -32,6 +32,7 @@ namespace FlowInspector3
             try
             {
                 _recentFiles = new List<string>();
+                _recentFileInfos = new List<MeterFileInformation>();
             }
             catch (Exception ex)
             {

@@ -231,6 +231,10 @@ namespace FlowInspector3.Tests
             serializer.Serialize(writer, recent);
             var reloaded = (RecentFiles)serializer.Deserialize(new StringReader(writer.ToString()));
             Assert.Equal(expected, reloaded.RecentFileInfos.Select(f => f.FilePath));
+
+            recent.ClearAllRecentFiles();
+            Assert.Empty(recent.RecentFileList);
+            Assert.Empty(recent.RecentFileInfos);
         }
     }
 }

@@ -311,20 +311,15 @@ namespace FlowInspector3 {
                 if (e.Handled == false) {
                     System.Windows.Controls.TextBox textBox = (System.Windows.Controls.TextBox)sender;
 
-                    // Cutting the selection first makes the check below treat the input as
-                    // replacing the selected text. This also moves the selected text to the
-                    // clipboard.
-                    if (textBox.SelectedText.Length > 0) {
-                        textBox.Cut();
-                    }
+                    // The value checked is the text as typing makes it: the selection, if any,
+                    // replaced by the character at the caret.
+                    string NewText = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
 
                     if (textBox.Name == "TextBoxFilterNew") {
-                        // Appends the character at the end, whatever the caret position, so the
-                        // value checked can differ from the value that would actually result.
-                        DoApply((textBox.Text + e.Text), true);
+                        DoApply(NewText, true);
 
                         // Always disallow a number if it is too high...
-                        if (Utilities.ReturnValidInt(textBox.Text + e.Text) > _maximumFilterValue) {
+                        if (Utilities.ReturnValidInt(NewText) > _maximumFilterValue) {
                             e.Handled = true;
                         }
                     }

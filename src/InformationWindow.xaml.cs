@@ -157,6 +157,8 @@ namespace FlowInspector3
                 // Example: values 2, 4 and 6 give an Average of 12 / 3 = 4 before scaling.
                 if (LogEntries > 0)
                     Average = (Accumulator / (Double)LogEntries);           //  average 
+                else
+                    Min = Max = 0;                                          //  no readings: zero, as Average
 
                 Label_Min.Content = Utilities.FormatDoubleForExport(Min * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
                 Label_Max.Content = Utilities.FormatDoubleForExport(Max * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
@@ -273,6 +275,8 @@ namespace FlowInspector3
                 this.ValuesCount = Utilities.ReturnValidInt(string.Format("{0}", LogEntries));
                 if (LogEntries > 0)
                     Average = (Accumulator / (Double)LogEntries);           //  average 
+                else
+                    Min = Max = 0;                                          //  no readings: zero, as Average
 
                 Label_Min.Content = Utilities.FormatDoubleForExport(Min * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
                 Label_Max.Content = Utilities.FormatDoubleForExport(Max * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;

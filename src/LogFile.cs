@@ -134,17 +134,16 @@ namespace FlowInspector3
                 ErrorLog_lErrorExceptionLoggedCount += 1;
                 foreach (var LogLine in logger)
                 {
-                    // ForceLogFileOnly and ForceNoLogging both block the Serilog write here, so
-                    // with ForceLogFileOnly set, error lines reach the console list but not the
-                    // file.
-                    if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                    // ForceNoLogging blocks the Serilog write here; ForceLogFileOnly blocks the
+                    // console list below, so error lines then reach only the file.
+                    if (!LogToScreenOnly && !ForceNoLogging)
                     {
                         Log.Error(LogLine ?? "");
                     }
 
                     // LogToFileOnly and LogToScreenOnly are checked independently; passing both
                     // true writes nowhere.
-                    if (!LogToFileOnly && !ForceNoLogging)
+                    if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                     {
                         AddToConsole("[ERR] " + LogLine);
                     }
@@ -367,14 +366,14 @@ namespace FlowInspector3
                 return;
             }
 
-            if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+            if (!LogToScreenOnly && !ForceNoLogging)
             {
                 // The ?? only affects the file write; the console line below uses plain
                 // concatenation, which turns a null into an empty string anyway.
                 Log.Information(Message ?? "");
             }
 
-            if (!LogToFileOnly && !ForceNoLogging)
+            if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
             {
                 AddToConsole("[INFO] " + Message);
             }
@@ -389,12 +388,12 @@ namespace FlowInspector3
             // A null Messages array throws; an empty one logs nothing.
             foreach (string Message in Messages)
             {
-                if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                if (!LogToScreenOnly && !ForceNoLogging)
                 {
                     Log.Information(Message ?? "");
                 }
 
-                if (!LogToFileOnly && !ForceNoLogging)
+                if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                 {
                     AddToConsole("[INFO] " + Message);
                 }
@@ -412,12 +411,12 @@ namespace FlowInspector3
                 return;
             }
 
-            if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+            if (!LogToScreenOnly && !ForceNoLogging)
             {
                 Log.Information(Function + ": " + Message);
             }
 
-            if (!LogToFileOnly && !ForceNoLogging)
+            if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
             {
                 AddToConsole("[INFO] " + Function + ": " + Message);
             }
@@ -431,12 +430,12 @@ namespace FlowInspector3
         {
             foreach (string Message in Messages)
             {
-                if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                if (!LogToScreenOnly && !ForceNoLogging)
                 {
                     Log.Information(Function + ": " + Message);
                 }
 
-                if (!LogToFileOnly && !ForceNoLogging)
+                if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                 {
                     AddToConsole("[INFO] " + Function + ": " + Message);
                 }
@@ -458,12 +457,12 @@ namespace FlowInspector3
                 return;
             }
 
-            if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+            if (!LogToScreenOnly && !ForceNoLogging)
             {
                 Log.Warning(Function + ": " + Message);
             }
 
-            if (!LogToFileOnly && !ForceNoLogging)
+            if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
             {
                 AddToConsole("[WARN] " + Function + ": " + Message);
             }
@@ -482,12 +481,12 @@ namespace FlowInspector3
                 return;
             }
 
-            if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+            if (!LogToScreenOnly && !ForceNoLogging)
             {
                 Log.Warning(Message ?? "");
             }
 
-            if (!LogToFileOnly && !ForceNoLogging)
+            if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
             {
                 AddToConsole("[WARN] " + Message);
             }
@@ -501,12 +500,12 @@ namespace FlowInspector3
         {
             foreach (string Message in Messages)
             {
-                if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                if (!LogToScreenOnly && !ForceNoLogging)
                 {
                     Log.Warning(Message ?? "");
                 }
 
-                if (!LogToFileOnly && !ForceNoLogging)
+                if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                 {
                     AddToConsole("[WARN] " + Message);
                 }
@@ -521,12 +520,12 @@ namespace FlowInspector3
         {
             foreach (string Message in Messages)
             {
-                if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                if (!LogToScreenOnly && !ForceNoLogging)
                 {
                     Log.Warning(Function + ": " + Message);
                 }
 
-                if (!LogToFileOnly && !ForceNoLogging)
+                if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                 {
                     AddToConsole("[WARN] " + Function + ": " + Message);
                 }
@@ -543,12 +542,12 @@ namespace FlowInspector3
             // ErrorLog_lErrorExceptionLoggedCount.
             foreach (string Message in Messages)
             {
-                if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+                if (!LogToScreenOnly && !ForceNoLogging)
                 {
                     Log.Error(Function + ": " + Message);
                 }
 
-                if (!LogToFileOnly && !ForceNoLogging)
+                if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
                 {
                     AddToConsole("[ERR] " + Function + ": " + Message);
                 }
@@ -563,12 +562,12 @@ namespace FlowInspector3
         {
             // A Message containing newlines is not split here, so the file and console receive it
             // as one multi-line entry.
-            if (!LogToScreenOnly && !(ForceLogFileOnly || ForceNoLogging))
+            if (!LogToScreenOnly && !ForceNoLogging)
             {
                 Log.Error(Function + ": " + Message);
             }
 
-            if (!LogToFileOnly && !ForceNoLogging)
+            if (!(LogToFileOnly || ForceLogFileOnly) && !ForceNoLogging)
             {
                 AddToConsole("[ERR] " + Function + ": " + Message);
             }

@@ -994,10 +994,12 @@ namespace FlowInspector3
                         if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_DATA)
                         {
                             bDoAGNewDownloadData = true;
+                            bRetVal = true;
                         }
                         else if (RequestedMeterAction == ApplicationMeterActions.SETUP_LOGGING)
                         {
                             bDoAGNewSetupDatalogging = true;
+                            bRetVal = true;
                         }
                         else
                         {
@@ -1011,10 +1013,12 @@ namespace FlowInspector3
                         if (RequestedMeterAction == ApplicationMeterActions.DOWNLOAD_DATA)
                         {
                             bDoAGOldDownloadData = true;
+                            bRetVal = true;
                         }
                         else if (RequestedMeterAction == ApplicationMeterActions.SETUP_LOGGING)
                         {
                             bDoAGOldSetupDatalogging = true;
+                            bRetVal = true;
                         }
                         else
                         {

@@ -73,11 +73,12 @@ namespace FlowInspector3
           if ( DeviceCOMPort.Length > 0 )
           {
             bool bRTCReady = false;
+            int iRTCUpdates = 0;
 
-            // Reads the RTC status until the device reports that no setup is needed. Each failed
-            // check calls UpdateRTCSettings_V2; when that returns false, the loop ends with
-            // bRTCReady still false and nothing is downloaded. If the device keeps reporting a
-            // setup need while the update keeps succeeding, this loop never ends.
+            // Reads the RTC status until the device reports that no setup is needed. A failed
+            // check calls UpdateRTCSettings_V2 once; when that returns false, or the device still
+            // reports a setup need after it, the loop ends with bRTCReady still false and nothing
+            // is downloaded.
             do
             {
               if ( DeviceType == DeviceTypes.FT_DATA )
@@ -110,7 +111,7 @@ namespace FlowInspector3
 
               LogFile.LogErrorNoException(FunctionName, "RTC Status Error, Updating RTC..");
             }
-            while ( UpdateRTCSettings_V2(DeviceType, DeviceCOMPort) );
+            while ( ( iRTCUpdates++ == 0 ) && UpdateRTCSettings_V2(DeviceType, DeviceCOMPort) );
 
             if ( bRTCReady )
             {
@@ -546,11 +547,12 @@ namespace FlowInspector3
         Serializer.UnknownAttribute += serializer_UnknownAttribute;
 
         // FileMode.Open throws if the file was removed after the check above; the catch logs it.
-        FileStream XMLFileStream = new FileStream(Globals.GetApplicationRecentFileListXMLFileName(), FileMode.Open);
+        using ( FileStream XMLFileStream = new FileStream(Globals.GetApplicationRecentFileListXMLFileName(), FileMode.Open) )
+        {
+          Globals.RecentFilesObject_Current = (RecentFiles)Serializer.Deserialize(XMLFileStream);
 
-        Globals.RecentFilesObject_Current = (RecentFiles)Serializer.Deserialize(XMLFileStream);
-
-        XMLFileStream.Close();
+          XMLFileStream.Close();
+        }
       }
       catch ( Exception ex )
       {

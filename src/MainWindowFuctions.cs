@@ -230,7 +230,7 @@ namespace FlowInspector3
                         Globals.FilterValue_IsApplied = false;
                         Utilities.UpdateChangedBorder(TextBlockStatusFilter, false);
                         SetToolbarButtonEnabledSelectedForegroundBackground(PackIconFilter2, ButtonFilter2.IsEnabled, Globals.FilterValue_IsApplied);
-                        if (!_LoadingFile || !_ClearingScreen)
+                        if (!_LoadingFile && !_ClearingScreen)
                         {
                             LoadChartFromDataAndSettings(true); // Regenerate Chart
                         }
@@ -244,7 +244,7 @@ namespace FlowInspector3
                         Globals.FilterValue_IsApplied = false;
                         Utilities.UpdateChangedBorder(TextBlockStatusFilter, false);
                         SetToolbarButtonEnabledSelectedForegroundBackground(PackIconFilter2, ButtonFilter2.IsEnabled, Globals.FilterValue_IsApplied);
-                        if (!_LoadingFile || !_ClearingScreen)
+                        if (!_LoadingFile && !_ClearingScreen)
                         {
                             LoadChartFromDataAndSettings(true); // Regenerate Chart
                         }
@@ -259,7 +259,7 @@ namespace FlowInspector3
                         Globals.FilterValue_IsApplied = true;
                         SetToolbarButtonEnabledSelectedForegroundBackground(PackIconFilter2, ButtonFilter2.IsEnabled, Globals.FilterValue_IsApplied);
                         // Applying always regenerates the chart. The remove branches regenerate
-                        // only under the loading or clearing condition above.
+                        // it only while no file is loading and the screen is not being cleared.
                         LoadChartFromDataAndSettings(true); // Regenerate Chart
                     }
                     else if (bApplyFilter && !Globals.FilterValue_IsApplied)

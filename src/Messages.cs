@@ -655,9 +655,8 @@ namespace FlowInspector3 {
 		/// </summary>
 		public static MessageBoxResult ShowMessageExportFileExists_OverwriteIncrementCancel(string Filename){
 			string ModuleMethodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
-			// Unlike the Yes/No prompts, the fallback here is Yes. If the dialog throws, the
-			// caller receives the overwrite choice.
-			MessageBoxResult result = MessageBoxResult.Yes;
+			// If the dialog throws, the caller receives Cancel, so nothing is overwritten.
+			MessageBoxResult result = MessageBoxResult.Cancel;
 
 			try	{
 				string sTitle = Globals.MessageBoxTitle;
@@ -711,9 +710,8 @@ namespace FlowInspector3 {
 		/// </summary>
 		public static MessageBoxResult PromptLaunchBrowserToDownload_YesNo(string VersionText){
 			string ModuleMethodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
-			// The fallback is Yes, so a failed dialog is reported to the caller as consent to
-			// close and download.
-			MessageBoxResult result = MessageBoxResult.Yes;
+			// The fallback is No, so a failed dialog never closes the program for a download.
+			MessageBoxResult result = MessageBoxResult.No;
 
 			try	{
 				string sTitle = Globals.MessageBoxTitle;

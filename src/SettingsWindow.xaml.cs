@@ -609,6 +609,7 @@ namespace FlowInspector3
                     Globals.Settings_SerialCommandTransmitDelaySecondsAfterCommand_Default;
                 Globals.Settings_AttentionWakeupDelay = false;
                 Globals.Settings_AutomaticUpdate = true;
+                Globals.Settings_Comms_Max_Settings_Errors = 3;
             }
             catch (Exception e)
             {

@@ -978,11 +978,9 @@ namespace FlowInspector3
                     break;
             }
 
-            // This flag is overwritten by the most recent change, not combined with earlier ones.
-            // Editing one field back to its device value clears it even when another field still
-            // differs, and the textCustomCycle case always leaves it false. The Cancel prompt
-            // reads only this flag.
-            this._propertiesChanged = PropertyChanged;
+            // A change is added to the earlier ones, so a later edit never clears it; only a
+            // reset does. The Cancel prompt reads only this flag.
+            this._propertiesChanged = this._propertiesChanged || PropertyChanged;
 
             // If there is a property border available, highlight / remove highlight
             if (PropertyBorder != null)
@@ -1107,12 +1105,12 @@ namespace FlowInspector3
         // the logger counts as unsaved, as the other inputs' changes do.
         private void StopWhenFull_Checked(object sender, RoutedEventArgs e)
         {
-            this._propertiesChanged = !Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
+            this._propertiesChanged = this._propertiesChanged || !Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
         }
 
         private void StopWhenFull_Unchecked(object sender, RoutedEventArgs e)
         {
-            this._propertiesChanged = Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
+            this._propertiesChanged = this._propertiesChanged || Globals.AGMeterSettingsObject_ReadFromDevice.StopWhenFull;
         }
     }
 }

@@ -1,4 +1,5 @@
 using OxyPlot.Axes;
+using Serilog;
 using System;
 using System.IO;
 using System.Linq;
@@ -79,6 +80,28 @@ namespace FlowInspector3.Tests
             finally
             {
                 Globals.ValidArgumentEOL_DoProcess = false;
+            }
+        }
+
+        [Fact]
+        public void ForcedFileOnlyLinesReachTheLogFileAndNotTheConsole()
+        {
+            string logPath = Path.Combine(Path.GetTempPath(), "FlowInspector3.LogTest." + Guid.NewGuid().ToString("N") + ".log");
+            Log.Logger = new LoggerConfiguration().WriteTo.File(logPath).CreateLogger();
+            LogFile.ReturnAndClearConsoleList();
+            try
+            {
+                LogFile.ForceLogFileOnly = true;
+                LogFile.LogInfo("Test", "File only info");
+                LogFile.LogWarning("Test", "File only warning");
+                Log.CloseAndFlush();
+                Assert.Empty(LogFile.ReturnAndClearConsoleList());
+                Assert.Contains("File only warning", File.ReadAllText(logPath));
+            }
+            finally
+            {
+                LogFile.ForceLogFileOnly = false;
+                File.Delete(logPath);
             }
         }
 

@@ -580,7 +580,6 @@ namespace FlowInspector3
 
                     //***************** Encrypt Test Data File with Symmetric Key
 
-
                     // Calls the private routine directly, because the public wrapper would refuse
                     // while the validated flag is still false.
                     if (!InitializeEncryptFile(out outEncryptedFile, false, false, testDataPath, SymmetricKey))
@@ -596,7 +595,6 @@ namespace FlowInspector3
                     }
 
                     //***************** Decrypt Encrypted File with Symmetric Key
-
 
                     if (!InitializeDecryptFile(out outDecryptedFile, false, outEncryptedFile,SymmetricKey))
                     {
@@ -1101,7 +1099,6 @@ namespace FlowInspector3
 
                     //***************** Encrypt Test Data File with PrivateKey
 
-
                     if (!InitializeEncryptFile(out outEncryptedFile,true,false, testDataPath))
                     {
                         LogFile.LogWarning(NameOfCallingFunction, ErrorHelper + "Failed to encrypt test file: '" + testDataPath + "'.", false, false);
@@ -1115,7 +1112,6 @@ namespace FlowInspector3
                     }
 
                     //***************** Decrypt Encrypted File with PrivateKey
-
 
                     // This decrypt confirms the pair can open its own output before the public-key
                     // steps begin.
@@ -1138,7 +1134,6 @@ namespace FlowInspector3
                         LogFile.LogWarning(NameOfCallingFunction, ErrorHelper + "Public Key File is Invalid: '" + testPubKeyPath + "'.", false, false);
                         return false;
                     }
-
 
                     if (!InitializeEncryptFile(out outEncryptedFile2, true, true, testDataPath))
                     {

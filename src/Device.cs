@@ -116,7 +116,7 @@ namespace FlowInspector3
         /// Find Device in any available COM Port
         /// </summary>
         /// <param name="DeviceType"></param>
-        /// <param name="FoundCOMPort">[ref] On input, the prior port that's saved. On Output, the COM Port that the device was found [or, left as is]</param>
+        /// <param name="FoundCOMPort">[ref] On input, the prior port that's saved. On Output, the COM Port that the device was found [or, empty]</param>
         /// <param name="SkipPrompt_DoNotRetry">If true, will skip the prompt for retry (YesNo) - used to check each command</param>
         /// <returns>True if device found, false otherwise.</returns>
         public static bool FindFirstCOMPort(DeviceTypes DeviceType, ref string FoundCOMPort, bool SkipPrompt_DoNotRetry = false)
@@ -125,7 +125,9 @@ namespace FlowInspector3
             bool functionReturnValue = false;
             bool keepTryingToDetectPortLoop = true;
 
-            // On failure the caller gets an empty string, not the port it passed in.
+            // On failure the caller gets an empty string, not the port it passed in; the prior
+            // port is kept for the log.
+            string priorCOMPort = FoundCOMPort;
             FoundCOMPort = "";
 
             try
@@ -294,7 +296,7 @@ namespace FlowInspector3
                         else
                             Messages.ShowAndLogMessageFunctionDeviceNotImplemented(thisMethodName, DeviceType);
 
-                        LogFile.LogInfo("Updating Last COM Port '" + detectedCOMPort + "' (was " + FoundCOMPort + ") for " + DeviceType);
+                        LogFile.LogInfo("Updating Last COM Port '" + detectedCOMPort + "' (was " + priorCOMPort + ") for " + DeviceType);
                         FoundCOMPort = detectedCOMPort;
                         functionReturnValue = true;
                         keepTryingToDetectPortLoop = false;

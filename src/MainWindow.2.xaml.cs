@@ -206,16 +206,18 @@ namespace FlowInspector3
                         // Only the newest lines are kept when the list is longer than the limit:
                         // with a limit of 100 and 250 lines, the sub-array starts at index 150 and
                         // takes 100.
+                        string[] SomeLines;
                         if (Array.Length > Globals.ConsoleLogMaximumLinesToAdd)
                         {
-                            var SomeLines = new string[Globals.ConsoleLogMaximumLinesToAdd];
                             SomeLines = Array.SubArray(Array.Length - Globals.ConsoleLogMaximumLinesToAdd, Globals.ConsoleLogMaximumLinesToAdd);
                         }
                         else
                         {
-                            var SomeLines = new string[Array.Length];
-                            StringArrayCopy(Array);
+                            SomeLines = StringArrayCopy(Array);
                         }
+                        // The lines go to the debug console, where LogFile.ConsoleDebug writes.
+                        foreach (string Line in SomeLines)
+                            Console.WriteLine(Line);
                     }
                 }
             }

@@ -39,7 +39,7 @@ namespace FlowInspector3
 
             // The copy is taken before the null check so that ToString can report a null source
             // through raw.
-            raw = (byte[])Utilities.ByteArrayCopy(b);
+            raw = Utilities.ByteArrayCopy(b);
 
             Valid = true;
             Average_NormalDividedByKFactor = 0;
@@ -94,7 +94,7 @@ namespace FlowInspector3
                     //Convert the normalized pulse counts from Hex to number; cycle period but do NOT divide by the KFactor as part of conversions
                     for (int i = 0; (i * 2) < b.Length; i++)
                     {
-                        NormalizedValue_Normal[i] = (ushort)Utilities.ByteArrayToUShort(b, (i * 2));
+                        NormalizedValue_Normal[i] = Utilities.ByteArrayToUShort(b, (i * 2));
                     }
                 }
             }
@@ -169,7 +169,7 @@ namespace FlowInspector3
                 // The divisor is the count of raw values, not FlowValues.Count; after a wrapped
                 // build that skips entries the two differ and the average is lower than Total /
                 // FlowValues.Count.
-                Average_NormalDividedByKFactor = (double)(Total_NormalDividedByKFactor / NormalizedValue_Normal.Length);
+                Average_NormalDividedByKFactor = Total_NormalDividedByKFactor / NormalizedValue_Normal.Length;
                 NormalStatisticsValid = true;
             }
             catch (Exception ex)

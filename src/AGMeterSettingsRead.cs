@@ -51,7 +51,7 @@ namespace FlowInspector3
         //Initializer / Constructor - takes Raw Modbus Read Bytes and parses the data array
         public AGMeterSettingsRead(byte[] bytes, DateTime ReadDate)
         {
-            string m = "AGMeterSettingsRead_Constructor";
+            string methodName = "AGMeterSettingsRead_Constructor";
 
             raw = Utilities.ByteArrayCopy(bytes);
             StartDateLocal = new DateTime(0);
@@ -84,7 +84,7 @@ namespace FlowInspector3
             {
                 if (bytes == null)
                 {
-                    LogFile.LogErrorNoException(m, "Meter Settings Invalid, source byte[] = NULL; Cannot Continue..", false, false);
+                    LogFile.LogErrorNoException(methodName, "Meter Settings Invalid, source byte[] = NULL; Cannot Continue..", false, false);
                     Valid = false;
                     return;
                 }
@@ -92,7 +92,7 @@ namespace FlowInspector3
                 // layout.
                 if (bytes.Length != 51)
                 {
-                    LogFile.LogWarning(m, String.Format("Meter Settings Invalid # of Bytes: {0}, Expected: 55; Cannot Continue..", bytes.Length), false, false);
+                    LogFile.LogWarning(methodName, String.Format("Meter Settings Invalid # of Bytes: {0}, Expected: 55; Cannot Continue..", bytes.Length), false, false);
                     Valid = false;
                     return;
                 }
@@ -102,7 +102,7 @@ namespace FlowInspector3
                 DateTime testDLSDateTime = Utilities.ByteArrayToDataLoggerStartDateTime(Utilities.ByteArraySubarray(bytes, 0, 4));
                 if (Utilities.IsDateTimeStartValid(testDLSDateTime) == false)
                 {
-                    LogFile.LogWarning(m, String.Format("Setup Date from Meter Datalogger is not valid: {0}, Cannot Continue..", testDLSDateTime), false, false);
+                    LogFile.LogWarning(methodName, String.Format("Setup Date from Meter Datalogger is not valid: {0}, Cannot Continue..", testDLSDateTime), false, false);
                     Valid = false;
                     return;
                 }
@@ -123,25 +123,25 @@ namespace FlowInspector3
 
                 WrapCount = bytes[43];    
                 FlowLogIndex = Utilities.ByteArrayToUShort(bytes, 44);    
-                TotalNormlizedFlow5 = (ulong)Utilities.ByteArrayBE5ToULong(bytes, 46);   
+                TotalNormlizedFlow5 = Utilities.ByteArrayBE5ToULong(bytes, 46);   
                 if(TotalNormlizedFlow5 > 0)
                 {
-                    LogFile.LogWarning(m, String.Format(">0 TotalNormlizedFlow for TotalNormlizedFlow5: {0}" , TotalNormlizedFlow5), false, false);
+                    LogFile.LogWarning(methodName, String.Format(">0 TotalNormlizedFlow for TotalNormlizedFlow5: {0}" , TotalNormlizedFlow5), false, false);
                 }
 
                 // FTCycle is built from the same two bytes as PulseCyclePeriod2Bytes, and the
                 // cycle length in seconds is taken from it.
                 CycleObject = new FTCycle(Utilities.ByteArraySubarray(bytes, 28, 2));
 
-                ReadDateLocal = (DateTime)ReadDate;
+                ReadDateLocal = ReadDate;
                 ElapsedDuration = ReadDate.Subtract(StartDateLocal);                
                 SecondsElapsedTotal = ElapsedDuration.TotalSeconds;
 
                 // A zero cycle length yields 0 cycles instead of dividing by zero.
-                CyclesElapsedTotal = (ulong)((CycleObject.CycleDurationSeconds > 0) ? (ulong)SecondsElapsedTotal / CycleObject.CycleDurationSeconds : 0);
+                CyclesElapsedTotal = (CycleObject.CycleDurationSeconds > 0) ? (ulong)SecondsElapsedTotal / CycleObject.CycleDurationSeconds : 0;
                 // Each wrap stands for a full 65536-entry log; e.g. WrapCount 1, FlowLogIndex 200
                 // gives 65736.
-                CyclesLoggedTotal = ((ulong)WrapCount * 65536) + (ulong)FlowLogIndex;
+                CyclesLoggedTotal = ((ulong)WrapCount * 65536) + FlowLogIndex;
 
                 // With no wrap, or a logger that stops when full, the logged count fixes when
                 // logging should have ended, so elapsed time can be capped to it.
@@ -156,7 +156,7 @@ namespace FlowInspector3
                     {
                         // The shortfall is capped at the entries still free in the 65536-entry
                         // log; e.g. 65000 logged caps it at -536.
-                        if (Math.Abs(duration) / CycleObject.CycleDurationSeconds > (ulong)(65536 - CyclesLoggedTotal))
+                        if (Math.Abs(duration) / CycleObject.CycleDurationSeconds > (65536 - CyclesLoggedTotal))
                         {
                             ExpectedCyclesVariance = -1 * (long)(65536 - CyclesLoggedTotal);
                         }
@@ -168,7 +168,7 @@ namespace FlowInspector3
                         // counts do not pass what the meter could hold.
                         ElapsedDuration = ExpectedDuration;                                                                        //Set Elapsed == Expected since elapsed was too long for meter based on wrap count and cycle count
                         SecondsElapsedTotal = ElapsedDuration.TotalSeconds;
-                        CyclesElapsedTotal = (ulong)((CycleObject.CycleDurationSeconds > 0) ? (ulong)SecondsElapsedTotal / CycleObject.CycleDurationSeconds : 0);
+                        CyclesElapsedTotal = (CycleObject.CycleDurationSeconds > 0) ? (ulong)SecondsElapsedTotal / CycleObject.CycleDurationSeconds : 0;
                     }
                     else
                     {
@@ -187,7 +187,7 @@ namespace FlowInspector3
             catch (Exception ex)
             {
                 string msg = "Parsing Meter Datalogger Settings: " + bytes.Length + " bytes";
-                LogFile.LogError(m, msg, ex, false, false, false);
+                LogFile.LogError(methodName, msg, ex, false, false, false);
                 Valid = false;
             }
         }
@@ -195,7 +195,7 @@ namespace FlowInspector3
         //Used primarily for troubleshooting; outputs the bytes read and hex into a string
         public override string ToString()
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string methodName = MethodBase.GetCurrentMethod().Name;
 
             var sb = new StringBuilder("\n===== AG Meter Datalogger Settings =====\n");
             try
@@ -244,7 +244,7 @@ namespace FlowInspector3
             catch (Exception ex)
             {
                 string msg = "Overriding ToString()";
-                LogFile.LogError(m, msg, ex, false, false, false);
+                LogFile.LogError(methodName, msg, ex, false, false, false);
             }
 
             return sb.ToString();

@@ -1798,7 +1798,7 @@ namespace FlowInspector3
                         return TrueIfSuccess;
                     }
 
-                    bool EncryptOperationOccurred = false;
+                    bool DecryptOperationOccurred = false;
 
                     FileInfo fiCryptoFileDest = Utilities.GetFileInfoForPath(fname_out);
 
@@ -1808,7 +1808,7 @@ namespace FlowInspector3
                     // from the passphrase library's empty result. In that case nothing is copied.
                     if (AsymmetricTrue_SymmetricFalse)
                     {
-                        EncryptOperationOccurred = true;
+                        DecryptOperationOccurred = true;
 
                         String FinalDecryptedFile;
 
@@ -1822,7 +1822,7 @@ namespace FlowInspector3
                     {
                         if (!AsymmetricTrue_SymmetricFalse)
                         {
-                            EncryptOperationOccurred = true;
+                            DecryptOperationOccurred = true;
 
                             String FinalDecryptedFile;
 
@@ -1833,7 +1833,7 @@ namespace FlowInspector3
                             DecryptedFileCreated = FinalDecryptedFile;
                         }
                     }
-                    if (EncryptOperationOccurred == true && TrueIfSuccess == true)
+                    if (DecryptOperationOccurred == true && TrueIfSuccess == true)
                     {
                         //*************** Copy Decrypted Temporary File to Final Decrypted Destination File
 

@@ -65,7 +65,7 @@ namespace FlowInspector3
                     });
                 }
 
-                int eventProgressCount = 0;
+                int eventLowPriorityCount = 0;
                 int eventInvalidTimeCount = 0;
 
                 if (Globals.Settings_EventsVisibleOnChart)
@@ -123,7 +123,7 @@ namespace FlowInspector3
                         {
                             // Counts events that IsEventShownOnCharts_Default rejected; the total
                             // is logged once after the loop instead of once per event.
-                            eventProgressCount++;
+                            eventLowPriorityCount++;
                         }
                     }
                 }
@@ -133,9 +133,9 @@ namespace FlowInspector3
                     LogFile.LogInfo(funcName, $"NOTE: Skipping {Globals.FTEventLogObject_ReadFromFile.EventList.Count} Events.");
                 }
 
-                if(eventProgressCount > 0)
+                if(eventLowPriorityCount > 0)
                 {
-                    LogFile.LogInfo(funcName, $"NOTE: Hiding {eventProgressCount} Low-Priority Events.");
+                    LogFile.LogInfo(funcName, $"NOTE: Hiding {eventLowPriorityCount} Low-Priority Events.");
                 }
 
                 if (eventInvalidTimeCount > 0)

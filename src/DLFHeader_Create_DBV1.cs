@@ -36,7 +36,6 @@ namespace FlowInspector3
         public bool InitializeHeader(FTMeterSettingsRead FTSettings)
         {
             string ExecutableName = System.Reflection.MethodBase.GetCurrentMethod().Name;
-            bool result = false;
 
             // An invalid instance logs the requested and supported versions and returns false
             // before doing any header work.
@@ -46,7 +45,7 @@ namespace FlowInspector3
                 return false;
             }
 
-            return result;
+            return false;
         }
     }
 }

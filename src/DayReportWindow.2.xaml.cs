@@ -60,9 +60,6 @@ namespace FlowInspector3
         var normalizedFlowToFlowRatePerCycleMultiplierFor_FTData_NoKFactorNoCycleDurationSeconds = Utilities.GetNormalizedFlowToFlowRatePerCycleMultiplierFor_FTData_NoKFactorNoCycleDurationSeconds();
         var normalizedFlowTotalForUnits = Utilities.GetNormalizedFlowTotalForUnits(Globals.FTMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);
 
-        var flowRateUnit = Globals.UnitsObject_Current.PulseToFlowDescriptionForIndexes;
-        var accumulatedTotalUnit = Globals.UnitsObject_Current.TotalDescriptionForIndex;
-
         _filteredDays = 0;
 
         var flowValues = Globals.FTFlowLogObject_ReadFromFile.FlowValues;
@@ -184,9 +181,6 @@ namespace FlowInspector3
       {
         var normalizedFlowToFlowRatePerCycleMultiplierFor_AGData_NoKFactorNoCycleDurationSeconds = Utilities.GetNormalizedFlowToFlowRatePerCycleMultiplierFor_AGData_NoKFactorNoCycleDurationSeconds();
         var normalizedFlowTotalForUnits = Utilities.GetNormalizedFlowTotalForUnits(Globals.AGMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);
-
-        var flowRateUnit = Globals.UnitsObject_Current.PulseToFlowDescriptionForIndexes;
-        var accumulatedTotalUnit = Globals.UnitsObject_Current.TotalDescriptionForIndex;
 
         _filteredDays = 0;
 
@@ -576,10 +570,9 @@ namespace FlowInspector3
 
       try
       {
-        var dataGridObject = new List<DayReportDataGridObject>();
         // ItemsSource is always set to a List from one of the load methods, which is what allows
         // this cast.
-        dataGridObject = (List<DayReportDataGridObject>)DataGridDayReport.ItemsSource;
+        var dataGridObject = (List<DayReportDataGridObject>)DataGridDayReport.ItemsSource;
 
         // An empty list means the chosen range held no logged days, so nothing is exported.
         if (dataGridObject.Count == 0)

@@ -135,7 +135,7 @@ namespace FlowInspector3
                 while (keepTryingToDetectPortLoop == true)
                 {
                     string detectedCOMPort = "";
-                    int responseInvalidCount = 0;
+                    int portErrorCount = 0;
                     string[] COMPortStringArray;
                     // In the EOL process only the port given as an argument is probed; otherwise
                     // every port present is tried.
@@ -191,7 +191,7 @@ namespace FlowInspector3
                                         // They choose the port-error prompt over the not-found
                                         // prompt.
                                         if (ErrorAccessingPort == true)
-                                            responseInvalidCount++;
+                                            portErrorCount++;
                                     }
                                     #endregion
                                     else
@@ -302,9 +302,9 @@ namespace FlowInspector3
                         keepTryingToDetectPortLoop = false;
                     }
                     #region --- Not Found ---
-                    else if(responseInvalidCount > 0 && SkipPrompt_DoNotRetry == false)
+                    else if(portErrorCount > 0 && SkipPrompt_DoNotRetry == false)
                     {
-                        keepTryingToDetectPortLoop = Messages.ShowAndLogPortErrorsDetectingDevice_Retry_YesNo(DeviceType, COMPortStringArray.Length, responseInvalidCount) == System.Windows.MessageBoxResult.Yes;
+                        keepTryingToDetectPortLoop = Messages.ShowAndLogPortErrorsDetectingDevice_Retry_YesNo(DeviceType, COMPortStringArray.Length, portErrorCount) == System.Windows.MessageBoxResult.Yes;
                     }
                     else if (SkipPrompt_DoNotRetry == false)
                     {
@@ -814,12 +814,12 @@ namespace FlowInspector3
         private static bool ProcessPacketStateMachine(ref SerialCommand cmd)
         {
             string thisMethodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
-            byte[] functionReturnValue = new byte[0];
+            byte[] fullResponse = new byte[0];
 
             // FYI: AG Flow Info Is Not Error Checked Pr whatsoever.
             if (cmd.Command == DeviceCommands.AG_V2_DATA_SET_METER_SETTINGS)
             {
-                functionReturnValue = new byte[0];
+                fullResponse = new byte[0];
                 cmd.FullResponse = new byte[0];
                 return true;
             }
@@ -831,7 +831,7 @@ namespace FlowInspector3
             _SerialPort.ReadTimeout = 1000; // Smaller value, 1s vs 3s required for AG_V2 to get 55 bytes on USB Laptop
 
             bool bytesExpected = true;
-            var commandBytes = new System.Collections.Generic.List<byte>();
+            var receivedBytes = new System.Collections.Generic.List<byte>();
             DateTime dtCommDelayStart = DateTime.Now;
             DateTime dtCommDelay = DateTime.Now;
 
@@ -840,7 +840,7 @@ namespace FlowInspector3
             // read timeout or error. Both exits fall through to the same validity check.
             while ((bytesExpected == true))
             {
-                if (commandBytes.Count == 0)
+                if (receivedBytes.Count == 0)
                     CommandResults.Commands[CommandResults.Commands.Count - 1].RxTime_Initial = dtCommDelayStart;
                 // The progress text is updated only for replies longer than 1000 bytes, such as
                 // large logs. The 1 ms wait lets the status display update.
@@ -860,7 +860,7 @@ namespace FlowInspector3
                     // of the read that timed out, not the time of the last byte.
                     dtCommDelay = DateTime.Now;
                     byte b = (byte)_SerialPort.ReadByte();
-                    commandBytes.Add(b);
+                    receivedBytes.Add(b);
 
                     bytesExpected = ps.ProcessByte_ReturnMoreBytesExpected(b);
                 }
@@ -896,10 +896,10 @@ namespace FlowInspector3
             // Received Valid Bytes - From State Machine
             #region - Process Full Response -
 
-            if (commandBytes.Count > 0)
+            if (receivedBytes.Count > 0)
             {
                 RxMessageID += 1;
-                LogFile.LogInfo(thisMethodName, "RxId: " + RxMessageID + ", Rx " + commandBytes.Count + " bytes: " + Utilities.ListBytesToHexForDisplay(commandBytes) + ", Port: " + _SerialPort.PortName, true, false);
+                LogFile.LogInfo(thisMethodName, "RxId: " + RxMessageID + ", Rx " + receivedBytes.Count + " bytes: " + Utilities.ListBytesToHexForDisplay(receivedBytes) + ", Port: " + _SerialPort.PortName, true, false);
             }
             else
             {
@@ -910,8 +910,8 @@ namespace FlowInspector3
 
             // The returned response is the state machine's full response, not the raw bytes logged
             // above.
-            functionReturnValue = ps.lsFullResponse.ToArray();
-            cmd.FullResponse = Utilities.ByteArrayCopy(functionReturnValue);
+            fullResponse = ps.lsFullResponse.ToArray();
+            cmd.FullResponse = Utilities.ByteArrayCopy(fullResponse);
 
             // Zero bytes received still goes through ps.IsValid. The comment in
             // ExecuteCommandProcess notes an empty reply can count as valid for some commands.
@@ -999,7 +999,7 @@ namespace FlowInspector3
                             byte endByte = cmd.FullResponse[cmd.FullResponse.Length - 1];
                             // The last byte must be 0x5A. It is excluded from the flow-log payload
                             // in ParseValidResponse.
-                            if (endByte != 0x5a)
+                            if (endByte != SerialStateMachine.AGEndOfDataMarker)
                             {
                                 LogFile.LogWarning(thisMethodName, "The command '" + cmd.Command + "' Reponse CheckByte, Byte# " + cmd.FullResponse.Length + " was invalid, Byte: " + Utilities.ByteToHexForDisplay(endByte) + ", Expected 0x5A\nResponse: " + Utilities.ByteArrayToHexForDisplay(cmd.FullResponse));
                                 CommandResults.Commands[CommandResults.Commands.Count - 1].ResponseInvalid = true;
@@ -1065,7 +1065,7 @@ namespace FlowInspector3
                             if (cmd.FullResponse.Length == 4)
                             {
                                 // Special 4-Byte Response, Doesn't Echo Back Cmd
-                                if (cmd.FullResponse[2] == 0x06) // ACK 0x06
+                                if (cmd.FullResponse[2] == SerialStateMachine.ACK) // ACK 0x06
                                 {
                                     functionReturnValue = true;
                                     break;
@@ -1099,7 +1099,7 @@ namespace FlowInspector3
                             // 4 Bytes - Command, len, ack code, checksum
                             if (cmd.FullResponse.Length == 4)
                             {
-                                if (cmd.FullResponse[2] == 0x06) // ACK 0x06
+                                if (cmd.FullResponse[2] == SerialStateMachine.ACK) // ACK 0x06
                                 {
                                     functionReturnValue = true;
                                     break;
@@ -1115,7 +1115,7 @@ namespace FlowInspector3
                                 // Command Echo, ACK Code, CommandComplete Code Matches
                                 if (cmd.FullResponse[1] == cmd.FullResponse[5])
                                 {
-                                    if (cmd.FullResponse[2] == 0x06) // ACK 0x06
+                                    if (cmd.FullResponse[2] == SerialStateMachine.ACK) // ACK 0x06
                                     {
                                         if (cmd.FullResponse[6] == 0x09) // COMMAND COMPLETE 0x09
                                         {
@@ -1157,7 +1157,7 @@ namespace FlowInspector3
                                 // Command Echo, ACK Code, CommandComplete Code Matches
                                 if (cmd.FullResponse[1] == cmd.FullResponse[5])
                                 {
-                                    if (cmd.FullResponse[2] == 0x06) // ACK 0x06
+                                    if (cmd.FullResponse[2] == SerialStateMachine.ACK) // ACK 0x06
                                     {
                                         if (cmd.FullResponse[6] == 0x09) // COMMAND COMPLETE 0x09
                                         {

@@ -325,7 +325,7 @@ namespace FlowInspector3
                     System.IO.FileInfo FileToDecrypt = Utilities.GetFileInfoForPath(_fileToDecrypt);
                     if (Utilities.IsFileValid(_fileToDecrypt))
                     {
-                        UpdateTextBlock_Text(TextBlock_DecryptSelectFileToDecryptUnderscoreSafe, (_fileToDecrypt.Length > 0), $"{_fileToDecrypt}", "");
+                        UpdateTextBlock_Text(TextBlock_DecryptSelectFileToDecryptUnderscoreSafe, (_fileToDecrypt.Length > 0), _fileToDecrypt, "");
                         Utilities.UpdateCryptoBorderBackground(Border_DecryptSelectFileToDecrypt, CryptoBackgrounds.READY);
                         // The file type is decided by the extension alone: one containing "dlfs"
                         // needs a passphrase, one containing "dlfa" needs the private key.
@@ -451,7 +451,7 @@ namespace FlowInspector3
 
                 if (_decryptedFile.Length > 0)
                 {
-                    UpdateTextBlock_Text(TextBlock_DecryptDecryptedFileUnderscoreSafe, (_decryptedFile.Length > 0), $"{_decryptedFile}", "");
+                    UpdateTextBlock_Text(TextBlock_DecryptDecryptedFileUnderscoreSafe, (_decryptedFile.Length > 0), _decryptedFile, "");
                     Utilities.UpdateCryptoBorderBackground(Border_DecryptDecryptedFile, CryptoBackgrounds.READY);
                     Msg = "Decryption Complete";
                 }
@@ -483,7 +483,7 @@ namespace FlowInspector3
                             UpdateButton_Enabled(ButtonEncryptSelectPassphrase, true);
                             UpdateButton_Enabled(ButtonEncryptSelectPrivateKey, true);
                             UpdateButton_Enabled(ButtonEncryptSelectPublicKey, true);
-                            UpdateTextBlock_Text(TextBlock_EncryptSelectFileToEncryptUnderscoreSafe, (_fileToEncrypt.Length > 0), $"{_fileToEncrypt}", "");
+                            UpdateTextBlock_Text(TextBlock_EncryptSelectFileToEncryptUnderscoreSafe, (_fileToEncrypt.Length > 0), _fileToEncrypt, "");
                             Utilities.UpdateCryptoBorderBackground(Border_EncryptSelectFileToEncrypt, CryptoBackgrounds.READY);
                             Msg = "Selected File to Encrypt is Valid";
                         }
@@ -558,7 +558,7 @@ namespace FlowInspector3
                 }
                 else // "PublicKeyEncrypt"
                 {
-                    UpdateTextBlock_Text(TextBlock_EncryptSelectPublicKeyUnderscoreSafe, (_encryptPublicKeyFile.Length > 0), $"{_encryptPublicKeyFile}", "");
+                    UpdateTextBlock_Text(TextBlock_EncryptSelectPublicKeyUnderscoreSafe, (_encryptPublicKeyFile.Length > 0), _encryptPublicKeyFile, "");
 
                     if (IsEncryptPublicKeyFileValid())
                     {
@@ -585,7 +585,7 @@ namespace FlowInspector3
                 //
                 if (_encryptedFile.Length > 0)
                 {
-                    UpdateTextBlock_Text(TextBlock_EncryptEncryptedFileUnderscoreSafe, (_encryptedFile.Length > 0), $"{_encryptedFile}", "");
+                    UpdateTextBlock_Text(TextBlock_EncryptEncryptedFileUnderscoreSafe, (_encryptedFile.Length > 0), _encryptedFile, "");
                     Utilities.UpdateCryptoBorderBackground(Border_EncryptEncryptedFile, CryptoBackgrounds.READY);
                     Msg = "Encryption Complete";
                 }
@@ -599,7 +599,7 @@ namespace FlowInspector3
                 //
                 if (_exportedPublicKeyFile.Length > 0)
                 {
-                    UpdateTextBlock_Text(TextBlock_EncryptExportPublicKeyUnderscoreSafe, (_exportedPublicKeyFile.Length > 0), $"{_exportedPublicKeyFile}", "");
+                    UpdateTextBlock_Text(TextBlock_EncryptExportPublicKeyUnderscoreSafe, (_exportedPublicKeyFile.Length > 0), _exportedPublicKeyFile, "");
                     Utilities.UpdateCryptoBorderBackground(Border_EncryptExportPublicKey, CryptoBackgrounds.READY);
                 }
                 else
@@ -1513,14 +1513,14 @@ namespace FlowInspector3
         }
 
 
-        private void UpdateImage_Visible(Image l, bool ConditionForVisible)
+        private void UpdateImage_Visible(Image i, bool ConditionForVisible)
         {
             string MethodName = MethodBase.GetCurrentMethod().Name;
             try
             {
-                if (l.IsVisible != ConditionForVisible)
+                if (i.IsVisible != ConditionForVisible)
                 {
-                    l.Visibility = ConditionForVisible ? Visibility.Visible : Visibility.Hidden;
+                    i.Visibility = ConditionForVisible ? Visibility.Visible : Visibility.Hidden;
                 }
             }
             catch (Exception ex)
@@ -1530,14 +1530,14 @@ namespace FlowInspector3
         }
 
 
-        private void UpdatePasswordBox_Visible(PasswordBox t, bool ConditionForVisible)
+        private void UpdatePasswordBox_Visible(PasswordBox p, bool ConditionForVisible)
         {
             string MethodName = MethodBase.GetCurrentMethod().Name;
             try
             {
-                if (t.IsVisible != ConditionForVisible)
+                if (p.IsVisible != ConditionForVisible)
                 {
-                    t.Visibility = ConditionForVisible ? Visibility.Visible : Visibility.Hidden;
+                    p.Visibility = ConditionForVisible ? Visibility.Visible : Visibility.Hidden;
                 }
             }
             catch (Exception ex)

@@ -121,7 +121,7 @@ namespace FlowInspector3
         /// <summary>
         /// False until the first tick has applied DisplayMode to the controls.
         /// </summary>
-        bool First = false;
+        bool bFirstTickDone = false;
         /// <summary>
         /// Runs once per 100 ms tick. The timer is stopped while the tick works and restarted
         /// afterwards only if the window is not unloading. A slow UpdateDisplay therefore cannot
@@ -136,10 +136,10 @@ namespace FlowInspector3
                 // The first mode setup is done from the tick rather than the constructor. By then
                 // the window is shown, so the IsVisible checks in the visibility helpers see real
                 // values.
-                if (!First)
+                if (!bFirstTickDone)
                 {
                     ConfigureDisplayForMode(DisplayMode);
-                    First = true;
+                    bFirstTickDone = true;
                 }
 
                 if (bUpdateDisplay)

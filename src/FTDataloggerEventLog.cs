@@ -117,7 +117,7 @@ namespace FlowInspector3
             // UNKNOWN_EVENT_ID.
             switch (b[0])
             {
-               case 0:
+               case (byte)FTEventFromID.NO_EVENT:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_EventID = b[11];
                   Payload_EventRecordCode = b[12];
@@ -126,7 +126,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{b[11]}";
                   break;
 
-               case 1:
+               case (byte)FTEventFromID.EVENT_INVALID:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_EventID = b[11];
                   Payload_EventRecordCode = b[12];
@@ -135,7 +135,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{b[11]}";
                   break;
 
-               case 2:
+               case (byte)FTEventFromID.EVENT_LOG_INITIALIZED:
                   Payload_KFactor_InitializeEvent_andFirmwareUpdate = Utilities.ByteArrayToDouble(b, 10);
                   EventDescriptionMoreInfo = "Event Log Initialized";
                   PayloadDescriptionMoreInfo = $"Initialized Log w/K-Factor: {Utilities.FormatDoubleForExport(Payload_KFactor_InitializeEvent_andFirmwareUpdate, true)}";
@@ -144,7 +144,7 @@ namespace FlowInspector3
 
                // Only payload bytes 10-17 are read, so at most 8 characters are used. The text
                // stops at the first NUL byte.
-               case 3:
+               case (byte)FTEventFromID.FIRMWARE_VERSION:
                   /// Shorter versions might be padded beyond their content to their full length
                   /// (if they are within Length but the ASCII chars are not 0x00, skip to the 0x00 chars)
                   Payload_ASCIIFirmwareVersion_Brief = Utilities.ByteArrayUntilNULLToString(Utilities.ByteArraySubarray(b, 10, 8));
@@ -153,7 +153,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{Payload_ASCIIFirmwareVersion_Brief}";
                   break;
 
-               case 4:
+               case (byte)FTEventFromID.FIRMWARE_STARTUP:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_UTCDateTime_Powerdown = Utilities.SixBytesToDateTime_Add2000ToYear(b, 11);
                   EventDescriptionMoreInfo = "Firmware Startup";
@@ -172,7 +172,7 @@ namespace FlowInspector3
                   }
                   break;
 
-               case 5:
+               case (byte)FTEventFromID.CONTROLLED_RESET:
                   Payload_EventRecordDataBlockVersion = b[10];
                   if (!Enum.TryParse(b[11].ToString(), out Payload_ResetCode))
                   {
@@ -185,7 +185,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{Payload_ResetCode}";
                   break;
 
-               case 6:
+               case (byte)FTEventFromID.RTC_CHANGED:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_UTCDateTime_PreChange = Utilities.SixBytesToDateTime_Add2000ToYear(b, 11);
                   if (!Enum.TryParse(b[17].ToString(), out Payload_RTCChangeResult))
@@ -201,14 +201,14 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 7:
+               case (byte)FTEventFromID.KFACTOR_CHANGED:
                   Payload_KFactor_Previous = Utilities.ByteArrayToDouble(b, 10);
                   EventDescriptionMoreInfo = "K-Factor Changed";
                   PayloadDescriptionMoreInfo = $"KFactor for Previous Values: {Payload_KFactor_Previous}";
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 8:
+               case (byte)FTEventFromID.RTC_TIMESTAMP_EXPIRED:
                   Payload_EventRecordDataBlockVersion = b[10];
                   if (!Enum.TryParse(b[11].ToString(), out Payload_BatteryStatus))
                   {
@@ -223,7 +223,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{Payload_BatteryStatus}";
                   break;
 
-               case 9:
+               case (byte)FTEventFromID.RTC_TIMESTAMP_CHANGED:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_LoggingInterval_New = b[11];
                   Payload_LoggingInterval_Previous = b[12];
@@ -238,7 +238,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 10:
+               case (byte)FTEventFromID.FLOW_VALUES_OVERSCALE:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_FlowLogOverscaleCountSinceReset = Utilities.ByteArrayToUShort(b, 11);
                   Payload_NormalizedOverscalePulseCountDiscardedSinceReset = Utilities.ByteArrayToUInt(b, 13);
@@ -247,7 +247,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 11:
+               case (byte)FTEventFromID.METER_BUSY_ACTION:
                   Payload_EventRecordDataBlockVersion = b[10];
                   if (!Enum.TryParse(b[11].ToString(), out Payload_MeterActionEventID))
                   {
@@ -270,7 +270,7 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}:{Payload_MeterActionEventID}";
                   break;
 
-               case 12:
+               case (byte)FTEventFromID.FLOW_INPUT_OVERRANGE:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_FlowValuesOverrangeCountSinceReset = Utilities.ByteArrayToUShort(b, 11);
                   EventDescriptionMoreInfo = "Flow Input Overrange";
@@ -278,14 +278,14 @@ namespace FlowInspector3
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 13:
+               case (byte)FTEventFromID.FIRMWARE_UPDATE:
                   Payload_KFactor_InitializeEvent_andFirmwareUpdate = Utilities.ByteArrayToDouble(b, 10);
                   EventDescriptionMoreInfo = "Firmware Update";
                   PayloadDescriptionMoreInfo = $"New Firmware w/K-Factor: {Utilities.FormatDoubleForExport(Payload_KFactor_InitializeEvent_andFirmwareUpdate, true)}";
                   EventSymbolNameChart = $"{EventID}";
                   break;
 
-               case 14:
+               case (byte)FTEventFromID.SET_FACTORY_COMMAND:
                   Payload_EventRecordDataBlockVersion = b[10];
                   Payload_Factory_Command_ID = Utilities.ByteArrayToUShort(b, 11);
                   Payload_Factory_Command_ACK = b[13];

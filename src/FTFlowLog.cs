@@ -130,8 +130,8 @@ namespace FlowInspector3
 
                     // Populate Flow Values new object...
                     DateTime dt0 = DateTime.Now;
-                    int max1 = ((b.Length - 1) / 2);
-                    for (int i = 0; i < max1; i++)
+                    int numFlowValues = ((b.Length - 1) / 2);
+                    for (int i = 0; i < numFlowValues; i++)
                     {
                         // Value i starts at offset 2i + 1 because the version byte comes first.
                         // For example, value 0 reads bytes 1 and 2, and value 1 reads bytes 3 and
@@ -142,7 +142,7 @@ namespace FlowInspector3
                         // so the UI stays responsive on logs with tens of thousands of entries.
                         if ((i % 500) == 0)
                         {
-                            Globals.StatusAppendText = $"; Flow Value {i}/{max1}";       // App Status
+                            Globals.StatusAppendText = $"; Flow Value {i}/{numFlowValues}";       // App Status
                             Utilities.Wait(1);
                         }
                     }
@@ -187,8 +187,8 @@ namespace FlowInspector3
                 Total_NormalDividedByKFactor = 0.0;
                 NormalStatisticsValid = false;
 
-                int max1 = FlowValues.Count;
-                for (int i = 0; i < max1; i++)
+                int numFlowValues = FlowValues.Count;
+                for (int i = 0; i < numFlowValues; i++)
                 {
                     Total_NormalDividedByKFactor += FlowValues[i].NormalizedGallonsPerMinute_NormalDividedByKFactor;
                     if (i == 0)
@@ -210,7 +210,7 @@ namespace FlowInspector3
 
                     if ((i % 500) == 0)
                     {
-                        Globals.StatusAppendText = $"; Statistics {i + 1}/{max1}";          // App Status
+                        Globals.StatusAppendText = $"; Statistics {i + 1}/{numFlowValues}";          // App Status
                         Utilities.Wait(1);
                     }
                 }

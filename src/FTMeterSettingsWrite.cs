@@ -57,7 +57,7 @@ namespace FlowInspector3
                 // For this device, values above 32768 are turned into seconds by removing the
                 // high-bit offset and multiplying by 15. For example, 32772 gives 4 * 15 = 60. A
                 // result above 65535 wraps when cast to ushort.
-                PulseCyclePeriod2Bytes = PulseCyclePeriod2Bytes > 32768 ? (ushort)(((ushort)PulseCyclePeriod2Bytes - 32768) * 15) : PulseCyclePeriod2Bytes;
+                PulseCyclePeriod2Bytes = PulseCyclePeriod2Bytes > 32768 ? (ushort)((PulseCyclePeriod2Bytes - 32768) * 15) : PulseCyclePeriod2Bytes;
             }
 
             else if (DeviceType != DeviceTypes.FT_DATA && DeviceType != DeviceTypes.AG_NEW_DATA)

@@ -58,9 +58,9 @@ namespace FlowInspector3
                     // 22 = Expired RTC detected during power on self test
                     if (bytes.Length == 4)
                     {
-                        // A 4 byte reply is only read as a setup code when it starts with 2 and
-                        // ends with 3; any other 4 byte reply leaves RTCRequiresSetup false.
-                        if (bytes[0] == 2 && bytes[3] == 3)
+                        // A 4 byte reply is only read as a setup code when it starts with STX and
+                        // ends with ETX; any other 4 byte reply leaves RTCRequiresSetup false.
+                        if (bytes[0] == SerialStateMachine.STX && bytes[3] == SerialStateMachine.ETX)
                         {
                             if (bytes[2] == 22 || bytes[2] == 23)
                             {

@@ -276,7 +276,7 @@ namespace FlowInspector3 {
             // Empty text is skipped, so clearing the box leaves the previous changed-state in
             // place.
             if (textBox.Text.Length > 0) {
-                PropertyChanged(textBox.Name, Utilities.ReturnValidInt(textBox.Text.ToString()));
+                PropertyChanged(textBox.Name, Utilities.ReturnValidInt(textBox.Text));
             }
         }
 

@@ -68,7 +68,7 @@ namespace FlowInspector3
                 // Each stored value is normalized and is multiplied by this factor for display;
                 // the total also multiplies by the cycle-based factor on the next line.
                 double _multiplyLitersPerMinuteNoCycleDurationSeconds_FT = Utilities.GetNormalizedFlowToFlowRatePerCycleMultiplierFor_FTData_NoKFactorNoCycleDurationSeconds();   //  lpm
-                double _totalMultiper_FT = Utilities.GetNormalizedFlowTotalForUnits(Globals.FTMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);                 //  liters/gallons etc. description   
+                double _totalMultiplier_FT = Utilities.GetNormalizedFlowTotalForUnits(Globals.FTMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);                 //  liters/gallons etc. description   
                 string FlowRateUnits = Globals.UnitsObject_Current.PulseToFlowDescriptionForIndexes;
                 string TotalUnits = Globals.UnitsObject_Current.TotalDescriptionForIndex;
 
@@ -77,7 +77,7 @@ namespace FlowInspector3
                 Double Accumulator = 0.0f;          //  init
                 Double LogEntries = 0.0f;           //  init
                 Double Average = 0.0f;           //  init
-                Int32 _skippedEvents = 0;           //  init
+                Int32 _skippedValues = 0;           //  init
 
                 if (Globals.FTFlowLogObject_ReadFromFile.FlowValues.Count > 0)     //  check available
                 {
@@ -95,12 +95,12 @@ namespace FlowInspector3
                         // start or strictly after the end is skipped and counted.
                         if (Globals.FTFlowLogObject_ReadFromFile.FlowValues[_index].DateTimeOfReadingInEffect.Subtract(this.ChartStartDateTime).TotalSeconds < 0)
                         {
-                            _skippedEvents++;
+                            _skippedValues++;
                             continue;
                         }
                         else if (Globals.FTFlowLogObject_ReadFromFile.FlowValues[_index].DateTimeOfReadingInEffect.Subtract(this.ChartEndDateTime).TotalSeconds > 0)
                         {
-                            _skippedEvents++;
+                            _skippedValues++;
                             continue;
                         }
 
@@ -141,7 +141,7 @@ namespace FlowInspector3
                             }); // add to list 
                         }
                     }
-                    LogFile.LogInfo(FunctionName, string.Format("Skipped Display of {0} FlowValues, DateTime outside report.. ", _skippedEvents));
+                    LogFile.LogInfo(FunctionName, string.Format("Skipped Display of {0} FlowValues, DateTime outside report.. ", _skippedValues));
 
                 }
                 else
@@ -156,7 +156,7 @@ namespace FlowInspector3
                 // The guard avoids dividing by zero when every reading was outside the range.
                 // Example: values 2, 4 and 6 give an Average of 12 / 3 = 4 before scaling.
                 if (LogEntries > 0)
-                    Average = (Accumulator / (Double)LogEntries);           //  average 
+                    Average = (Accumulator / LogEntries);           //  average 
                 else
                     Min = Max = 0;                                          //  no readings: zero, as Average
 
@@ -165,7 +165,7 @@ namespace FlowInspector3
                 Label_Average.Content = Utilities.FormatDoubleForExport(Average * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
                 // Total is the sum of normalized rates times the rate factor times the cycle total
                 // factor, giving a volume rather than a rate.
-                Label_Total.Content = Utilities.FormatDoubleForExport(Accumulator * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT * _totalMultiper_FT) + " " + TotalUnits;
+                Label_Total.Content = Utilities.FormatDoubleForExport(Accumulator * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT * _totalMultiplier_FT) + " " + TotalUnits;
 
 
                 if (Globals.FilterValue_IsApplied == false)
@@ -198,8 +198,8 @@ namespace FlowInspector3
 
             try
             {
-                double _multiplyLitersPerMinuteNoCycleDurationSeconds_FT = Utilities.GetNormalizedFlowToFlowRatePerCycleMultiplierFor_AGData_NoKFactorNoCycleDurationSeconds();   //  lpm
-                double _totalMultiper_FT = Utilities.GetNormalizedFlowTotalForUnits(Globals.AGMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);                 //  liters/gallons etc. description   
+                double _multiplyLitersPerMinuteNoCycleDurationSeconds_AG = Utilities.GetNormalizedFlowToFlowRatePerCycleMultiplierFor_AGData_NoKFactorNoCycleDurationSeconds();   //  lpm
+                double _totalMultiplier_AG = Utilities.GetNormalizedFlowTotalForUnits(Globals.AGMeterSettings_ReadFromFile.CycleObject.CycleDurationSeconds);                 //  liters/gallons etc. description   
                 string FlowRateUnits = Globals.UnitsObject_Current.PulseToFlowDescriptionForIndexes;
                 string TotalUnits = Globals.UnitsObject_Current.TotalDescriptionForIndex;
 
@@ -208,7 +208,7 @@ namespace FlowInspector3
                 Double Accumulator = 0.0f;          //  init
                 Double LogEntries = 0.0f;           //  init
                 Double Average = 0.0f;           //  init
-                Int32 _skippedEvents = 0;           //  init
+                Int32 _skippedValues = 0;           //  init
 
                 if (Globals.AGFlowLogObject_ReadFromFile.FlowValues.Count > 0)     //  check available
                 {
@@ -221,12 +221,12 @@ namespace FlowInspector3
 
                         if (Globals.AGFlowLogObject_ReadFromFile.FlowValues[_index].DateTimeOfReadingInEffect.Subtract(this.ChartStartDateTime).TotalSeconds < 0)
                         {
-                            _skippedEvents++;
+                            _skippedValues++;
                             continue;
                         }
                         else if (Globals.AGFlowLogObject_ReadFromFile.FlowValues[_index].DateTimeOfReadingInEffect.Subtract(this.ChartEndDateTime).TotalSeconds > 0)
                         {
-                            _skippedEvents++;
+                            _skippedValues++;
                             continue;
                         }
 
@@ -244,7 +244,7 @@ namespace FlowInspector3
                                 ID = _index,
                                 Date = "  " + _dateTime.ToString("d"),
                                 Time = "  " + _dateTime.ToString("T"),
-                                FlowRate = "  " + ((_flowValue * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT).ToString("#,##0.0")) + " " + FlowRateUnits
+                                FlowRate = "  " + ((_flowValue * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG).ToString("#,##0.0")) + " " + FlowRateUnits
                             }); // add to list                                   
                         }
                         else
@@ -259,12 +259,12 @@ namespace FlowInspector3
                                 ID = _index,
                                 Date = "  " + _dateTime.ToString("d"),
                                 Time = "  " + _dateTime.ToString("T"),
-                                FlowRate = "  " + (FilteredValue * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT).ToString("#,##0.0") + " " + FlowRateUnits
+                                FlowRate = "  " + (FilteredValue * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG).ToString("#,##0.0") + " " + FlowRateUnits
                             }); // add to list 
                         }
                     }
 
-                    LogFile.LogInfo(FunctionName, string.Format("Skipped Display of {0} FlowValues, DateTime outside report.. ", _skippedEvents));
+                    LogFile.LogInfo(FunctionName, string.Format("Skipped Display of {0} FlowValues, DateTime outside report.. ", _skippedValues));
 
                 }
                 else
@@ -274,14 +274,14 @@ namespace FlowInspector3
 
                 this.ValuesCount = Utilities.ReturnValidInt(string.Format("{0}", LogEntries));
                 if (LogEntries > 0)
-                    Average = (Accumulator / (Double)LogEntries);           //  average 
+                    Average = (Accumulator / LogEntries);           //  average 
                 else
                     Min = Max = 0;                                          //  no readings: zero, as Average
 
-                Label_Min.Content = Utilities.FormatDoubleForExport(Min * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
-                Label_Max.Content = Utilities.FormatDoubleForExport(Max * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
-                Label_Average.Content = Utilities.FormatDoubleForExport(Average * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT) + " " + FlowRateUnits;
-                Label_Total.Content = Utilities.FormatDoubleForExport(Accumulator * _multiplyLitersPerMinuteNoCycleDurationSeconds_FT * _totalMultiper_FT) + " " + TotalUnits;
+                Label_Min.Content = Utilities.FormatDoubleForExport(Min * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG) + " " + FlowRateUnits;
+                Label_Max.Content = Utilities.FormatDoubleForExport(Max * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG) + " " + FlowRateUnits;
+                Label_Average.Content = Utilities.FormatDoubleForExport(Average * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG) + " " + FlowRateUnits;
+                Label_Total.Content = Utilities.FormatDoubleForExport(Accumulator * _multiplyLitersPerMinuteNoCycleDurationSeconds_AG * _totalMultiplier_AG) + " " + TotalUnits;
 
 
                 if (Globals.FilterValue_IsApplied == false)
@@ -493,24 +493,24 @@ namespace FlowInspector3
         /// </summary>
         private void SetEventControlsVisible(Visibility EventVisibility)
         {
-            Visibility _boolInverse = (EventVisibility == Visibility.Visible ? Visibility.Hidden : Visibility.Visible);
+            Visibility _inverseVisibility = (EventVisibility == Visibility.Visible ? Visibility.Hidden : Visibility.Visible);
 
-            Label_Duration_Label.Visibility = _boolInverse;
-            Label_Duration.Visibility = _boolInverse;
-            Label_EndDate_Label.Visibility = _boolInverse;
-            Label_EndDate.Visibility = _boolInverse;
-            Label_ValuesCount_Label.Visibility = _boolInverse;
-            Label_ValuesCount.Visibility = _boolInverse;
-            Label_Min_Label.Visibility = _boolInverse;
-            Label_Min.Visibility = _boolInverse;
-            Label_Max_Label.Visibility = _boolInverse;
-            Label_Max.Visibility = _boolInverse;
-            Label_Average_Label.Visibility = _boolInverse;
-            Label_Average.Visibility = _boolInverse;
-            Label_Total_Label.Visibility = _boolInverse;
-            Label_Total.Visibility = _boolInverse;
-            DataGridFlowValues.Visibility = _boolInverse;
-            GroupBoxStatistics.Visibility = _boolInverse;
+            Label_Duration_Label.Visibility = _inverseVisibility;
+            Label_Duration.Visibility = _inverseVisibility;
+            Label_EndDate_Label.Visibility = _inverseVisibility;
+            Label_EndDate.Visibility = _inverseVisibility;
+            Label_ValuesCount_Label.Visibility = _inverseVisibility;
+            Label_ValuesCount.Visibility = _inverseVisibility;
+            Label_Min_Label.Visibility = _inverseVisibility;
+            Label_Min.Visibility = _inverseVisibility;
+            Label_Max_Label.Visibility = _inverseVisibility;
+            Label_Max.Visibility = _inverseVisibility;
+            Label_Average_Label.Visibility = _inverseVisibility;
+            Label_Average.Visibility = _inverseVisibility;
+            Label_Total_Label.Visibility = _inverseVisibility;
+            Label_Total.Visibility = _inverseVisibility;
+            DataGridFlowValues.Visibility = _inverseVisibility;
+            GroupBoxStatistics.Visibility = _inverseVisibility;
 
             Label_EventValues_Label.Visibility = EventVisibility;
             Label_EventValues.Visibility = EventVisibility;

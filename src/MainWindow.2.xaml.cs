@@ -193,27 +193,27 @@ namespace FlowInspector3
             }
         }
 
-        private void AddToConsole(string[] Array)
+        private void AddToConsole(string[] ConsoleLines)
         {
             string MethodName = System.Reflection.MethodInfo.GetCurrentMethod().Name;
 
             try
             {
-                if (Array != null)
+                if (ConsoleLines != null)
                 {
-                    if (Array.Length > 0)
+                    if (ConsoleLines.Length > 0)
                     {
                         // Only the newest lines are kept when the list is longer than the limit:
                         // with a limit of 100 and 250 lines, the sub-array starts at index 150 and
                         // takes 100.
                         string[] SomeLines;
-                        if (Array.Length > Globals.ConsoleLogMaximumLinesToAdd)
+                        if (ConsoleLines.Length > Globals.ConsoleLogMaximumLinesToAdd)
                         {
-                            SomeLines = Array.SubArray(Array.Length - Globals.ConsoleLogMaximumLinesToAdd, Globals.ConsoleLogMaximumLinesToAdd);
+                            SomeLines = ConsoleLines.SubArray(ConsoleLines.Length - Globals.ConsoleLogMaximumLinesToAdd, Globals.ConsoleLogMaximumLinesToAdd);
                         }
                         else
                         {
-                            SomeLines = StringArrayCopy(Array);
+                            SomeLines = StringArrayCopy(ConsoleLines);
                         }
                         // The lines go to the debug console, where LogFile.ConsoleDebug writes.
                         foreach (string Line in SomeLines)
@@ -517,12 +517,12 @@ namespace FlowInspector3
             {
                 Globals.StatusAtomicText = "Showing RTC Data Logger Setup ..";
 
-                var TheVal = new SetupFT(DeviceType);
-                TheVal.ShowDialog();
+                var Dialog = new SetupFT(DeviceType);
+                Dialog.ShowDialog();
 
                 // Only a Yes result queues writing the settings; the write itself is done later by
                 // the main loop.
-                if (TheVal.CloseResult == MessageBoxResult.Yes)
+                if (Dialog.CloseResult == MessageBoxResult.Yes)
                 {
                     if (DeviceType == DeviceTypes.FT_DATA)
                     {
@@ -557,10 +557,10 @@ namespace FlowInspector3
                 Globals.StatusAtomicText = "Showing Data Logger Setup ..";
 
                 // The old AG setup reuses the FT setup window in AG V2 mode.
-                var TheVal = new SetupFT(DeviceTypes.AG_V2_DATA);
-                TheVal.ShowDialog();
+                var Dialog = new SetupFT(DeviceTypes.AG_V2_DATA);
+                Dialog.ShowDialog();
 
-                if (TheVal.CloseResult == MessageBoxResult.Yes)
+                if (Dialog.CloseResult == MessageBoxResult.Yes)
                 {
                     bDoUpdateAGOldMeterSettings = true;
                 }
@@ -581,8 +581,8 @@ namespace FlowInspector3
 
             try
             {
-                var TheVal = new AboutWindow();
-                TheVal.ShowDialog();
+                var Dialog = new AboutWindow();
+                Dialog.ShowDialog();
                 Activate();
             }
             catch (Exception e)
@@ -597,12 +597,12 @@ namespace FlowInspector3
 
             try
             {
-                var TheVal = new CheckUpdateWindow(CheckUpdateApplications.FlowInspector3, Automatic);
-                TheVal.ShowDialog();
+                var Dialog = new CheckUpdateWindow(CheckUpdateApplications.FlowInspector3, Automatic);
+                Dialog.ShowDialog();
 
                 // A chosen update needs the program closed, so exit is requested through the same
                 // flag as the Exit command.
-                if (TheVal.ReturnValue)
+                if (Dialog.ReturnValue)
                 {
                     LogWarning(MethodName + ": Update Selected, Shutting Down.", false, false);
                     bDoExit = true;
@@ -626,8 +626,8 @@ namespace FlowInspector3
             {
                 Globals.StatusAtomicText = "Showing Settings ..";
 
-                var TheVal = new SettingsWindow(SettingsTabSelected.GRAPH);
-                TheVal.ShowDialog();
+                var Dialog = new SettingsWindow(SettingsTabSelected.GRAPH);
+                Dialog.ShowDialog();
                 // Unit objects are refreshed from the globals after the dialog, since the settings
                 // window can change them, and the chart is reloaded so the new units show.
                 Globals.UnitsObject_Current.RefreshFromGlobals();
@@ -655,8 +655,8 @@ namespace FlowInspector3
             {
                 Globals.StatusAtomicText = "Showing Units ..";
 
-                var TheVal = new SettingsWindow(SettingsTabSelected.UNITS);
-                TheVal.ShowDialog();
+                var Dialog = new SettingsWindow(SettingsTabSelected.UNITS);
+                Dialog.ShowDialog();
                 // As with settings, units are refreshed and the chart reload is flagged whether or
                 // not anything changed.
                 Globals.UnitsObject_Current.RefreshFromGlobals();
@@ -682,8 +682,8 @@ namespace FlowInspector3
                 LogInfo(MethodName, "Show ComPortsWindow");
                 Globals.StatusAtomicText = "Showing COM Ports ..";
 
-                var TheVal = new COMPortsWindow();
-                TheVal.ShowDialog();
+                var Dialog = new COMPortsWindow();
+                Dialog.ShowDialog();
 
                 //Restore to 'ready' state if not done erroring out
                 Activate();
@@ -703,11 +703,11 @@ namespace FlowInspector3
             {
                 Globals.StatusAtomicText = "Showing RTC Setup ..";
 
-                var TheVal = new RTCSetup(DeviceTypeToDisplay);
-                TheVal.ShowDialog();
+                var Dialog = new RTCSetup(DeviceTypeToDisplay);
+                Dialog.ShowDialog();
                 // The result is read before Activate, and the RTC update is only queued for FT or
                 // new AG devices; other types show the window but queue nothing.
-                MessageBoxResult Result = TheVal.CloseResult;
+                MessageBoxResult Result = Dialog.CloseResult;
                 Activate();
 
                 if (Result == MessageBoxResult.Yes)

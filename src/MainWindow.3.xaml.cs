@@ -522,8 +522,7 @@ namespace FlowInspector3
             }
             catch (Exception ex)
             {
-                string strError = string.Format("Executing test comms commands");
-                LogFile.LogError(MethodName, strError, ex);
+                LogFile.LogError(MethodName, "Executing test comms commands", ex);
             }
             finally
             {
@@ -801,7 +800,7 @@ namespace FlowInspector3
 
                 bool bFoundValidDevice = false;
                 bool bRetry = true;
-                bool bEntireLoopComplete = true;
+                bool bMoreTypesToTest = true;
                 string comPortFound = "";
                 DeviceTypes DeviceTypeToTest = DeviceTypes.UNKNOWN;
                 DeviceTypes DeviceFound = DeviceTypes.UNKNOWN;
@@ -849,7 +848,7 @@ namespace FlowInspector3
                 while (bRetry)
                 {
                     bFoundValidDevice = false;
-                    bEntireLoopComplete = true;
+                    bMoreTypesToTest = true;
 
                     DeviceTypeToTest = DeviceTypes.UNKNOWN;
 
@@ -869,14 +868,14 @@ namespace FlowInspector3
 
                     // Each type from GetNextDeviceTypeToTest is tried once. The loop ends when a
                     // device passes its checks or the type order runs out.
-                    while ((bFoundValidDevice == false) && bEntireLoopComplete)
+                    while ((bFoundValidDevice == false) && bMoreTypesToTest)
                     {
                         DeviceTypeToTest = GetNextDeviceTypeToTest(DeviceTypeToTest);
 
                         // DeviceTypeToTest=UNKNOWN and DeviceTypeToTest=AG_MAIN are invalid and we wont test them so enter the exit path w/o testing the invalid type
                         if ((DeviceTypeToTest == DeviceTypes.UNKNOWN) || (DeviceTypeToTest == DeviceTypes.AG_MAIN))
                         {
-                            bEntireLoopComplete = false;
+                            bMoreTypesToTest = false;
                         }
                         else
                         {
@@ -958,7 +957,7 @@ namespace FlowInspector3
                                 else
                                 {
                                     // A type with no handler here ends the search for this round.
-                                    bEntireLoopComplete = false;
+                                    bMoreTypesToTest = false;
                                     Messages.ShowAndLogMessageDeviceActionNotImplemented(MethodName, DeviceTypeToTest, RequestedMeterAction);
                                 }
                             }

@@ -132,7 +132,7 @@ namespace FlowInspector3
                 SerialPorts.LogCOMPorts(_serialPorts, "Application Startup");
                 // Port change events may arrive off the UI thread. NotifyPortsChanged marshals its
                 // window creation to the dispatcher, and the logging is done there as well.
-                SerialPortService.PortsChanged += (sender1, changedArgs) =>
+                SerialPortService.PortsChanged += (sender, changedArgs) =>
                 {
                     NotifyPortsChanged(changedArgs.SerialPorts, changedArgs.EventType);
                 };

@@ -108,7 +108,7 @@ namespace FlowInspector3
             {
                 // Set only when a check is due. It gates the single CheckForUpdate call below, so
                 // every path that decides against a check leaves it false.
-                bool bDeleteMe = false;
+                bool bUpdateCheckDue = false;
                 Globals.StatusAtomicText = "Checking Automatic Update Status ..";
                 // Do check if option "Automatically Check for Update" is checked and check is due..
                 if (Globals.Settings_AutomaticUpdate)
@@ -123,7 +123,7 @@ namespace FlowInspector3
                         if (DateTime.Now.Subtract(LUC).TotalDays >= 7.0)
                         {
                             Globals.StatusAtomicText = "Checking for update..";
-                            bDeleteMe = true;
+                            bUpdateCheckDue = true;
                         }
                         else
                         {
@@ -134,7 +134,7 @@ namespace FlowInspector3
                     else
                     {
                         Globals.StatusAtomicText = "Checking for update..";
-                        bDeleteMe = true;
+                        bUpdateCheckDue = true;
                     }
                 }
                 else
@@ -142,7 +142,7 @@ namespace FlowInspector3
                     LogFile.LogInfo(ThisFuncName, "Automatic Update Checking Disabled by Settings, Skipping.", false, false);
                 }
                 // Proceed with Check for Update if conditions are right..
-                if (bDeleteMe)
+                if (bUpdateCheckDue)
                 {
                     CheckForUpdate(true);
                 }
@@ -704,11 +704,10 @@ namespace FlowInspector3
             string ThisFuncName = MethodBase.GetCurrentMethod().Name;                                          ///       Used by FunctionEntry() and FunctionExit() trace messages.  See REF_085 in Utilities.cs for notes about this.
             try
             {
-                var DisplayText = Item.Command;
                 // The key is the command's display text padded with one space on each side. For
                 // example, a command with text "Print" gives the key " Print ". Item.Command must
                 // be a RoutedUICommand, or the cast throws and the error is only logged.
-                string KeyString = " " + ((RoutedUICommand)DisplayText).Text + " ";     // Note that Command Text Values are unique..
+                string KeyString = " " + ((RoutedUICommand)Item.Command).Text + " ";     // Note that Command Text Values are unique..
                 if (Enable == Disable)
                 {
                     LogFile.LogWarning(ThisFuncName, $"Updating Control.IsEnabled (or similar..), Control: {KeyString}, Do_Enable: {Enable}, Do_Disable: {Disable}, FIX THIS.", false, false);
@@ -922,7 +921,6 @@ namespace FlowInspector3
                         PNGHeight = 2600;
                     }
                     // Create PNG File in temp for PDF exports..
-                    var ExportPNG = new OxyPlot.Wpf.PngExporter();
                     // Only a PDF export renders the plot to the temporary PNG. Other formats skip
                     // this step.
                     if (Format == FileExportFormat.PDF)

@@ -53,14 +53,14 @@ namespace FlowInspector3
 
         /// <summary>
         /// The command binding (Return) and the button Click pass different argument types, so each
-        /// needs its own handler. Both go to DoSave.
+        /// needs its own handler. Both go to DoOpen.
         /// </summary>
         private void ButtonOpen_Click(object sender, ExecutedRoutedEventArgs e)
         {
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
             try
             {
-                DoSave();
+                DoOpen();
             }
             catch (Exception ex) { LogFile.LogError(methodName, ex, false, false, false); return; }
         }
@@ -70,7 +70,7 @@ namespace FlowInspector3
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
             try
             {
-                DoSave();
+                DoOpen();
             }
             catch (Exception ex) { LogFile.LogError(methodName, ex, false, false, false); return; }
         }
@@ -79,7 +79,7 @@ namespace FlowInspector3
         /// Closes with OK only when the selected file passes Utilities.IsFileValid. With no
         /// selection it shows the warning and stays open.
         /// </summary>
-        private void DoSave()
+        private void DoOpen()
         {
             string methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
             try

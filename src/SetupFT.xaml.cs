@@ -731,7 +731,7 @@ namespace FlowInspector3
                     else
                     {
                         // Use the value entered for the custom cycle time, (multiplied by 4 for 15 second intervals)
-                        cycleTimeInput = (ushort)(4 * Utilities.ReturnValidUShort(textCustomCycle.Text.ToString()));
+                        cycleTimeInput = (ushort)(4 * Utilities.ReturnValidUShort(textCustomCycle.Text));
                         cycleTimeBytes = Utilities.SelectedNewCycleIndexToByteArray(_selectedIndex, cycleTimeInput);
                         this._cycleObject = new FTCycle(cycleTimeBytes);
                         LogFile.LogInfo(FunctionName, string.Format("CycleTimeHex: {0} : {1}", _cycleObject.CycleValue, _cycleObject.HexDisplay));

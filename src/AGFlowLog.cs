@@ -35,7 +35,7 @@ namespace FlowInspector3
         /// </summary>
         public AGFlowLog(byte[] b)
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string MethodName = MethodBase.GetCurrentMethod().Name;
 
             // The copy is taken before the null check so that ToString can report a null source
             // through raw.
@@ -64,7 +64,7 @@ namespace FlowInspector3
             {
                 if (b == null)
                 {
-                    LogFile.LogErrorNoException(m, "AG Flow Log Invalid, source byte[] = NULL; Cannot Continue..", false, false);
+                    LogFile.LogErrorNoException(MethodName, "AG Flow Log Invalid, source byte[] = NULL; Cannot Continue..", false, false);
                     Valid = false;
                     return;
                 }
@@ -73,7 +73,7 @@ namespace FlowInspector3
                 // instead of dropping the last byte.
                 if ((b.Length % 2) != 0)
                 {
-                    LogFile.LogWarning(m, String.Format("Number of bytes (removing DBV) in AG Datalogger Flow Log is NOT DIVISIBLE by 2 (2bytes/count): {0}!!!", b.Length), false, false);
+                    LogFile.LogWarning(MethodName, String.Format("Number of bytes (removing DBV) in AG Datalogger Flow Log is NOT DIVISIBLE by 2 (2bytes/count): {0}!!!", b.Length), false, false);
                     Valid = false;
                     return;
                 }
@@ -82,7 +82,7 @@ namespace FlowInspector3
                     // Only an empty array reaches this branch, since the length is even here.
                     if ((b.Length / 2) <= 0)
                     {
-                        LogFile.LogWarning(m, "AG Flow Log has No (or Insuffucient) Flow Values, Cannot Continue..", false, false);
+                        LogFile.LogWarning(MethodName, "AG Flow Log has No (or Insuffucient) Flow Values, Cannot Continue..", false, false);
                         Valid = false;
                         return;
                     }
@@ -102,7 +102,7 @@ namespace FlowInspector3
             {
                 // When the null check has already passed, b.Length is readable here.
                 string msg = string.Format("Parsing AG Meter Datalogger Flow Log: {0} bytes", b.Length);
-                LogFile.LogError(m, msg, ex, false, false, false);
+                LogFile.LogError(MethodName, msg, ex, false, false, false);
                 Valid = false;
             }
         }
@@ -113,13 +113,13 @@ namespace FlowInspector3
         /// </summary>
         public void UpdateMinMaxAverageTotalValuesForFlowLogAfterFinalKFactorUpdate()
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string MethodName = MethodBase.GetCurrentMethod().Name;
 
             try
             {
                 if (Valid == false)
                 {
-                    LogFile.LogWarning(m, "Unable to update FlowValues object Min/Max/Avg/Total due to Valid=False, cannot continue.", false, false);
+                    LogFile.LogWarning(MethodName, "Unable to update FlowValues object Min/Max/Avg/Total due to Valid=False, cannot continue.", false, false);
                     return;
                 }
 
@@ -174,7 +174,7 @@ namespace FlowInspector3
             }
             catch (Exception ex)
             {
-                LogFile.LogError(m, ex, false, false, false);
+                LogFile.LogError(MethodName, ex, false, false, false);
             }
         }
 
@@ -185,13 +185,13 @@ namespace FlowInspector3
         //2. Convert cycle counts to Sump-based Units (Gallons, etc)
         public void SetStartDateTime(DateTime startDateTime, int cycleDurationSeconds, double startKFactor)
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string MethodName = MethodBase.GetCurrentMethod().Name;
 
             try
             {
                 if (Valid == false)
                 {
-                    LogFile.LogWarning(m, "Unable to create List of FlowValue Objects, raw = NULL, cannot continue.", false, false);
+                    LogFile.LogWarning(MethodName, "Unable to create List of FlowValue Objects, raw = NULL, cannot continue.", false, false);
                     return;
                 }
 
@@ -203,7 +203,7 @@ namespace FlowInspector3
 
                 if (NormalizedValue_Normal.Length == 0)
                 {
-                    LogFile.LogWarning(m, String.Format("Unable to create List of FlowValue Objects starting at {0}, there are no Flow Values, cannot continue.", startDateTime), false, false);
+                    LogFile.LogWarning(MethodName, String.Format("Unable to create List of FlowValue Objects starting at {0}, there are no Flow Values, cannot continue.", startDateTime), false, false);
                     return;
                 }
 
@@ -221,14 +221,14 @@ namespace FlowInspector3
                     }
                 }
 
-                LogFile.LogInfo(m, String.Format("List of {0} FlowValue Objects created starting at {1}; cycleDurationSeconds: {2}, startKFactor: {3}.", FlowValues.Count, startDateTime, cycleDurationSeconds, startKFactor), false, false);
+                LogFile.LogInfo(MethodName, String.Format("List of {0} FlowValue Objects created starting at {1}; cycleDurationSeconds: {2}, startKFactor: {3}.", FlowValues.Count, startDateTime, cycleDurationSeconds, startKFactor), false, false);
 
                 Globals.StatusAppendText = "; Start DateTime complete";
                 Utilities.Wait(1);
             }
             catch (Exception ex)
             {
-                LogFile.LogError(m, ex, false, false, false);
+                LogFile.LogError(MethodName, ex, false, false, false);
             }
         }
 
@@ -238,13 +238,13 @@ namespace FlowInspector3
         /// </summary>
         public void SetStartWrappedDateTime(DateTime startDateTime, int cycleDurationSeconds, double startKFactor, int WrapCount, int FlowLogIndex)
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string MethodName = MethodBase.GetCurrentMethod().Name;
 
             try
             {
                 if (Valid == false)
                 {
-                    LogFile.LogWarning(m, "Unable to create List of Wrapped FlowValue Objects, raw = NULL, cannot continue.", false, false);
+                    LogFile.LogWarning(MethodName, "Unable to create List of Wrapped FlowValue Objects, raw = NULL, cannot continue.", false, false);
                     return;
                 }
 
@@ -263,7 +263,7 @@ namespace FlowInspector3
                 int fvIndex = 0;
                 if (NormalizedValue_Normal.Length == 0)
                 {
-                    LogFile.LogWarning(m, String.Format("Unable to create List of Wrapped FlowValue Objects starting at {0}, there are no Flow Values, cannot continue.", startDateTime), false, false);
+                    LogFile.LogWarning(MethodName, String.Format("Unable to create List of Wrapped FlowValue Objects starting at {0}, there are no Flow Values, cannot continue.", startDateTime), false, false);
                     return;
                 }
 
@@ -292,20 +292,20 @@ namespace FlowInspector3
                         Utilities.Wait(1);
                     }
                 }
-                LogFile.LogInfo(m, String.Format("List of {0} FlowValue Objects created starting at {1}; cycleDurationSeconds: {2}, startKFactor: {3}.", FlowValues.Count, startDateTime, cycleDurationSeconds, startKFactor), false, false);
+                LogFile.LogInfo(MethodName, String.Format("List of {0} FlowValue Objects created starting at {1}; cycleDurationSeconds: {2}, startKFactor: {3}.", FlowValues.Count, startDateTime, cycleDurationSeconds, startKFactor), false, false);
 
                 Globals.StatusAppendText = "; Start DateTime complete";
                 Utilities.Wait(1);
             }
             catch (Exception ex)
             {
-                LogFile.LogError(m, ex, false, false, false);
+                LogFile.LogError(MethodName, ex, false, false, false);
             }
         }
 
         public override string ToString()
         {
-            string m = MethodBase.GetCurrentMethod().Name;
+            string MethodName = MethodBase.GetCurrentMethod().Name;
 
             var sb = new StringBuilder("\n===== AG Meter Datalogger Flow Log =====\n");
             try
@@ -346,7 +346,7 @@ namespace FlowInspector3
             catch (Exception ex)
             {
                 string msg = "Overriding ToString()";
-                LogFile.LogError(m, msg, ex, false, false, false);
+                LogFile.LogError(MethodName, msg, ex, false, false, false);
             }
 
             return sb.ToString();
